@@ -1,0 +1,369 @@
+using System;
+using System.CodeDom.Compiler;
+using System.Collections;
+using System.Collections.ObjectModel;
+using System.Linq;
+using System.Reflection;
+using System.Threading.Tasks;
+using Newtonsoft.Json;
+using Rg.Plugins.Popup.Services;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+using Savings.Models;
+using Savings.Animations;
+using Savings.ViewModels;
+namespace Savings.Forms
+{
+	[XamlCompilation(XamlCompilationOptions.Compile)]
+	public partial class PayDueFor : ContentPage
+	{
+		[GeneratedCode("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]
+		private ActivityIndicator lblLoading;
+
+		[GeneratedCode("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]
+		private StackLayout stkSchemes;
+
+		[GeneratedCode("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]
+		private ListView lstMain;
+
+		[GeneratedCode("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]
+		private StackLayout stkPay;
+
+		[GeneratedCode("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]
+		private RadioButton Rbtnupi;
+
+		[GeneratedCode("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]
+		private RadioButton Rbtnothers;
+
+		[GeneratedCode("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]
+		private Label lblselected;
+
+		[GeneratedCode("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]
+		private Label lblAmt;
+
+		[GeneratedCode("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]
+		private CheckBox boolupi;
+
+		[GeneratedCode("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]
+		private Button btnpay;
+
+		private Methods G_Obj = new Methods();
+
+		public ObservableCollection<App.PayDuesFor> payduefor = new ObservableCollection<App.PayDuesFor>();
+
+		public ObservableCollection<App.PayDuesFor> selectedList = new ObservableCollection<App.PayDuesFor>();
+
+		private string AppVer = "";
+
+		private string PAYMENTBLOCK_ALERT = "";
+
+		private PayDue.LiveScheme liveschemedet = new PayDue.LiveScheme();
+
+		private MainViewModel mainViewModel = new MainViewModel();
+
+		public PayDueFor()
+		{
+			this.InitializeComponent();
+			Device.SetFlags(new string[]
+			{
+				"RadioButton_Experimental"
+			});
+		}
+
+		public PayDueFor(string groupcode, string _schemetype)
+		{
+			this.InitializeComponent();
+			Device.SetFlags(new string[]
+			{
+				"RadioButton_Experimental"
+			});
+			PaymentView.groupcode = groupcode;
+			this.BindData(groupcode, _schemetype);
+		}
+
+		public PayDueFor(PayDue.LiveScheme liveScheme)
+		{
+			this.InitializeComponent();
+			Device.SetFlags(new string[]
+			{
+				"RadioButton_Experimental"
+			});
+			this.liveschemedet = liveScheme;
+			PaymentView.groupcode = liveScheme.GROUPCODE;
+			this.BindData(liveScheme.GROUPCODE, liveScheme.WEIGHTLEDGER);
+		}
+
+		private async Task<bool> MaintenanceCheckAsync()
+		{
+			bool result;
+			try
+			{
+				this.AppVer = Assembly.GetExecutingAssembly().GetName().Version.ToString();
+				string OldVer = "";
+				string content = "";
+				Methods g_Obj = this.G_Obj;
+				g_Obj.response = await this.G_Obj.client.GetAsync(G_Obj.URL + "SoftControl/GetSoftControl?CTL=APP_MAIN_TIME");
+				if (this.G_Obj.response.IsSuccessStatusCode)
+				{
+					content = Convert.ToString(this.G_Obj.response.Content.ReadAsStringAsync().Result);
+					content = content.Replace("/\"", "");
+					content = content.Replace('"', ' ');
+					OldVer = content.Trim();
+				}
+				string[] timestamp = OldVer.Split(new char[]
+				{
+					','
+				});
+				string[] starttime = timestamp[0].Split(new char[]
+				{
+					':'
+				});
+				string[] endtime = timestamp[1].Split(new char[]
+				{
+					':'
+				});
+				TimeSpan M_STARTTIME = new TimeSpan((int)Convert.ToInt16(starttime[0]), (int)Convert.ToInt16(starttime[1]), (int)Convert.ToInt16(starttime[2]));
+				TimeSpan M_ENDTIME = new TimeSpan((int)Convert.ToInt16(endtime[0]), (int)Convert.ToInt16(endtime[1]), (int)Convert.ToInt16(endtime[2]));
+				TimeSpan Ctime = DateTime.Now.TimeOfDay;
+				if (Ctime >= M_STARTTIME || Ctime <= M_ENDTIME)
+				{
+					result = false;
+				}
+				else
+				{
+					result = true;
+				}
+			}
+			catch
+			{
+				result = true;
+			}
+			return result;
+		}
+
+		private async void ContentPage_Appearing(object sender, EventArgs e)
+		{
+			try
+			{
+				this.lstMain.BeginRefresh();
+				this.lstMain.EndRefresh();
+				this.Rbtnupi.IsChecked = Payment.UPI;
+				string content = "";
+				Methods g_Obj = this.G_Obj;
+				g_Obj.response = await this.G_Obj.client.GetAsync(G_Obj.URL + "SoftControl/GetSoftControl?CTL=PAYMENTBLOCK_ALERT");
+				if (this.G_Obj.response.IsSuccessStatusCode)
+				{
+					content = Convert.ToString(this.G_Obj.response.Content.ReadAsStringAsync().Result);
+					this.PAYMENTBLOCK_ALERT = JsonConvert.DeserializeObject<string>(content);
+				}
+			}
+			catch
+			{
+			}
+		}
+
+		public async void BindData(string groupcode, string _schemetype)
+		{
+			try
+			{
+				Methods g_Obj = this.G_Obj;
+				g_Obj.response = await this.G_Obj.client.GetAsync(((this.G_Obj.URL + "PayDue/GetallMissingData?groupcode=") + groupcode) + "&Umobileno=" + App.Mobile);
+				if (G_Obj.response.IsSuccessStatusCode)
+				{
+					string content = Convert.ToString(this.G_Obj.response.Content.ReadAsStringAsync().Result);
+					foreach (App.PayDuesFor i in JsonConvert.DeserializeObject<ObservableCollection<App.PayDuesFor>>(content))
+					{
+						i.SCHTYPE = _schemetype;
+						if (i.PAYABLE == "YES")
+						{
+							this.payduefor.Add(i);
+						}
+					}
+					if (this.payduefor.Count > 0)
+					{
+						this.lstMain.ItemsSource = this.payduefor;
+					}
+					else
+					{
+						this.lstMain.ItemsSource = null;
+						this.stkSchemes.IsVisible = true;
+					}
+					this.Fun_load(false);
+					try
+					{
+						if (this.selectedList == null)
+						{
+							await clsAnimation.Ani_FadeDown(this.stkPay);
+						}
+						else
+						{
+							if (this.selectedList.Count == 0)
+							{
+								await clsAnimation.Ani_FadeDown(this.stkPay);
+							}
+							else
+							{
+								await clsAnimation.Ani_FadeUp(this.stkPay);
+							}
+						}
+					}
+					catch
+					{
+					}
+				}
+				else
+				{
+					this.BindData(groupcode, _schemetype);
+					await base.DisplayAlert(App.RootName, "This takes longer than Usual" + global::System.Environment.NewLine + "Please Wait", "Ok");
+				}
+			}
+			catch (Exception)
+			{
+			}
+		}
+
+		private void Fun_load(bool value)
+		{
+			this.lblLoading.IsRunning = value;
+			this.lblLoading.IsVisible = value;
+		}
+
+		private void lstMain_ItemSelected(object sender, SelectedItemChangedEventArgs e)
+		{
+		}
+
+		private async void ToolbarItem_Clicked(object sender, EventArgs e)
+		{
+			base.Content.IsEnabled = false;
+			NotificationPage p = new NotificationPage();
+			await base.Navigation.PushAsync(p, true);
+			base.Content.IsEnabled = true;
+		}
+
+		private void ViewBy_SelectedIndexChanged(object sender, EventArgs e)
+		{
+		}
+
+		private async void btnPay_Clicked(object sender, EventArgs e)
+		{
+			try
+			{
+				this.btnpay.IsEnabled = false;
+				if (!this.Rbtnupi.IsChecked && !this.Rbtnothers.IsChecked)
+				{
+					this.btnpay.IsEnabled = true;
+					await base.DisplayAlert(App.RootName, "Please Select Payment type", "OK");
+				}
+				else if (!(await this.MaintenanceCheckAsync()))
+				{
+					this.btnpay.IsEnabled = true;
+					await base.DisplayAlert("Notification", this.PAYMENTBLOCK_ALERT, "OK");
+				}
+				else
+				{
+					Payment p = new Payment(this.selectedList);
+					await base.Navigation.PushAsync(p);
+					await PopupNavigation.Instance.PushAsync(new LoadingPopupPage(), true);
+					this.btnpay.IsEnabled = true;
+				}
+			}
+			catch (Exception)
+			{
+				this.btnpay.IsEnabled = true;
+			}
+		}
+
+		public async void Navigate()
+		{
+			Payment page = new Payment(this.selectedList);
+			await base.Navigation.PushAsync(page);
+			await PopupNavigation.Instance.PushAsync(new LoadingPopupPage(), true);
+		}
+
+		private async void CheckBox_CheckedChanged(object sender, CheckedChangedEventArgs e)
+		{
+			try
+			{
+				this.selectedList = new ObservableCollection<App.PayDuesFor>();
+				App.PayDuesFor currentSelected = ((CheckBox)sender).BindingContext as App.PayDuesFor;
+				if (currentSelected != null)
+				{
+					for (int i = 0; i <= this.payduefor.Count - 1; i++)
+					{
+						bool flag = this.payduefor[i].INSTALLMENT < currentSelected.INSTALLMENT && !this.payduefor[i].Selected && currentSelected.Selected;
+						if (flag)
+						{
+							await base.DisplayAlert(App.RootName, "Select Current Installment", "OK");
+							IEnumerable itemsSource2 = this.lstMain.ItemsSource;
+							foreach (App.PayDuesFor item2 in itemsSource2)
+							{
+								item2.Selected = false;
+							}
+							this.lstMain.ItemsSource = null;
+							this.lstMain.ItemsSource = itemsSource2;
+							return;
+						}
+						bool flag2 = this.payduefor[i].INSTALLMENT > currentSelected.INSTALLMENT && this.payduefor[i].Selected && !currentSelected.Selected;
+						if (flag2)
+						{
+							await base.DisplayAlert(App.RootName, "Select Current Installment", "OK");
+							IEnumerable itemsSource = this.lstMain.ItemsSource;
+							foreach (App.PayDuesFor item in itemsSource)
+							{
+								item.Selected = false;
+							}
+							this.lstMain.ItemsSource = null;
+							this.lstMain.ItemsSource = itemsSource;
+							return;
+						}
+					}
+				}
+				foreach (App.PayDuesFor pay in this.payduefor)
+				{
+					bool selected = pay.Selected;
+					if (selected)
+					{
+						this.selectedList.Add(pay);
+					}
+				}
+				this.lblselected.Text = this.selectedList.Count<App.PayDuesFor>().ToString();
+				this.lblAmt.Text = this.selectedList.Sum((App.PayDuesFor s) => s.AMOUNT).ToString();
+				if (this.selectedList == null)
+				{
+					await clsAnimation.Ani_FadeDown(this.stkPay);
+				}
+				else
+				{
+					bool flag3 = this.selectedList.Count == 0;
+					if (flag3)
+					{
+						await clsAnimation.Ani_FadeDown(this.stkPay);
+					}
+					else
+					{
+						await clsAnimation.Ani_FadeUp(this.stkPay);
+					}
+				}
+			}
+			catch (Exception)
+			{
+			}
+		}
+
+		private void boolupi_CheckedChanged(object sender, CheckedChangedEventArgs e)
+		{
+			Payment.UPI = this.boolupi.IsChecked;
+		}
+
+		private void UPI_CheckedChanged(object sender, CheckedChangedEventArgs e)
+		{
+			Payment.UPI = this.Rbtnupi.IsChecked;
+		}
+
+		private void Others_CheckedChanged(object sender, CheckedChangedEventArgs e)
+		{
+			Payment.UPI = this.Rbtnupi.IsChecked;
+		}
+
+	}
+}

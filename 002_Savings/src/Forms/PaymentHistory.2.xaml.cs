@@ -1,0 +1,287 @@
+using System;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using Newtonsoft.Json;
+using Savings.Core.Model.AllScheme;
+using Savings.Forms.Core;
+
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace Savings.Forms
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class PaymentHistory : ContentPage
+    {
+        List<AllPendingAmount> xPaymentHistoryList = new List<AllPendingAmount>();
+        private StackLayout stkSchemes;
+        private ListView lstMain;
+        private ActivityIndicator lblLoading;
+
+        public PaymentHistory()
+        {
+            InitializeComponent();
+            // The template is set after InitializeComponent because lstMain is created there. Each
+            // row shows only the icon label; txtTitle and stkSecondView are built but never
+            // attached to stkMain.
+            lstMain.ItemTemplate = new DataTemplate(() =>
+            {
+                StackLayout stkView1 = new StackLayout()
+                {
+                    HorizontalOptions = LayoutOptions.FillAndExpand,
+                    VerticalOptions = LayoutOptions.FillAndExpand,
+                    BackgroundColor = (Color)Application.Current.Resources["Color3"],
+                };
+
+                StackLayout stkSchemeNo = new StackLayout()
+                {
+                    HorizontalOptions = LayoutOptions.FillAndExpand,
+                    VerticalOptions = LayoutOptions.FillAndExpand,
+                    Padding = new Thickness(5, 0),
+                };
+
+                Label txtCustName = new Label()
+                {
+                    Style = (Style)Application.Current.Resources["DashBoard_lbl"],
+                    HorizontalOptions = LayoutOptions.Center,
+                    VerticalOptions = LayoutOptions.Center,
+                    FontSize = 20,
+                    Text = "\U0000f119",
+                    TextColor = (Color)Application.Current.Resources["TxtColor1"]
+                };
+
+                StackLayout stkSecondView = new StackLayout()
+                {
+                    HorizontalOptions = LayoutOptions.FillAndExpand,
+                    VerticalOptions = LayoutOptions.FillAndExpand,
+                    Padding = new Thickness(5, 0),
+                };
+
+                Label txtTitle = new Label()
+                {
+                    HorizontalOptions = LayoutOptions.Center,
+                    Style = (Style)Application.Current.Resources["lblStyleSM"],
+                    Text = "",
+                    TextColor = (Color)Application.Current.Resources["TxtColor1"]
+                };
+
+                stkSecondView.Children.Add(txtTitle);
+                stkView1.Children.Add(txtCustName);
+
+                StackLayout stkMain = new StackLayout()
+                {
+                    BackgroundColor = (Color)Application.Current.Resources["Color1"],
+                    HorizontalOptions = LayoutOptions.FillAndExpand,
+                    VerticalOptions = LayoutOptions.FillAndExpand,
+                    Padding = new Thickness(5, 0),
+                };
+
+                stkMain.Children.Add(stkView1);
+
+                return new ViewCell { View = stkMain };
+            });
+        }
+
+        private void InitializeComponent()
+        {
+            Title = "Ledger";
+            NavigationPage.SetHasBackButton(this, true);
+            NavigationPage.SetHasNavigationBar(this, true);
+            BackgroundColor = Color.FromHex("#F2F8FF");
+            Appearing += ContentPage_Appearing;
+
+            ToolbarItem toolbarItem = new ToolbarItem()
+            {
+                Icon = "notification.png",
+                Priority = 1,
+                Order = ToolbarItemOrder.Primary,
+            };
+            toolbarItem.Clicked += ToolbarItem_Clicked;
+            ToolbarItems.Add(toolbarItem);
+
+            Grid grdMain = new Grid()
+            {
+                HorizontalOptions = LayoutOptions.FillAndExpand,
+                VerticalOptions = LayoutOptions.FillAndExpand,
+                BackgroundColor = Color.Default,
+            };
+
+            ScrollView scrMain = new ScrollView()
+            {
+                HorizontalOptions = LayoutOptions.FillAndExpand,
+                VerticalOptions = LayoutOptions.FillAndExpand,
+            };
+
+            StackLayout stkContent = new StackLayout()
+            {
+                HorizontalOptions = LayoutOptions.FillAndExpand,
+                VerticalOptions = LayoutOptions.FillAndExpand,
+            };
+
+            StackLayout stkHeader = new StackLayout()
+            {
+                HorizontalOptions = LayoutOptions.FillAndExpand,
+                VerticalOptions = LayoutOptions.Start,
+            };
+
+            StackLayout stkTitle = new StackLayout();
+
+            Frame frmTitle = new Frame()
+            {
+                HorizontalOptions = LayoutOptions.FillAndExpand,
+                VerticalOptions = LayoutOptions.Start,
+                BackgroundColor = (Color)Application.Current.Resources["Color2"],
+                CornerRadius = 0,
+                Padding = new Thickness(2),
+            };
+
+            Label lblTitle = new Label()
+            {
+                Text = "Payment History",
+                FontSize = 15,
+                TextColor = (Color)Application.Current.Resources["Color1"],
+                Style = (Style)Application.Current.Resources["lblStyleSM"],
+                HorizontalOptions = LayoutOptions.Center,
+            };
+
+            frmTitle.Content = lblTitle;
+            stkTitle.Children.Add(frmTitle);
+            stkHeader.Children.Add(stkTitle);
+            stkContent.Children.Add(stkHeader);
+
+            StackLayout stkBody = new StackLayout()
+            {
+                HorizontalOptions = LayoutOptions.FillAndExpand,
+                VerticalOptions = LayoutOptions.FillAndExpand,
+                Padding = new Thickness(5, 0),
+            };
+
+            stkSchemes = new StackLayout()
+            {
+                StyleId = "stkSchemes",
+                IsVisible = false,
+                HorizontalOptions = LayoutOptions.CenterAndExpand,
+                VerticalOptions = LayoutOptions.CenterAndExpand,
+                Padding = new Thickness(100),
+            };
+
+            Label lblIcon = new Label()
+            {
+                Text = "\uF119",
+                FontSize = 20,
+                Style = (Style)Application.Current.Resources["DashBoard_lbl"],
+                TextColor = (Color)Application.Current.Resources["TxtColor1"],
+                HorizontalOptions = LayoutOptions.Center,
+                VerticalOptions = LayoutOptions.Center,
+            };
+
+            Label lblEmpty = new Label()
+            {
+                Text = "No Active Schemes",
+                TextColor = (Color)Application.Current.Resources["TxtColor1"],
+                Style = (Style)Application.Current.Resources["lblStyleSM"],
+                HorizontalOptions = LayoutOptions.CenterAndExpand,
+                VerticalOptions = LayoutOptions.CenterAndExpand,
+            };
+
+            stkSchemes.Children.Add(lblIcon);
+            stkSchemes.Children.Add(lblEmpty);
+            stkBody.Children.Add(stkSchemes);
+
+            StackLayout stkList = new StackLayout()
+            {
+                HorizontalOptions = LayoutOptions.FillAndExpand,
+                VerticalOptions = LayoutOptions.FillAndExpand,
+                Padding = new Thickness(5, 0),
+                BackgroundColor = (Color)Application.Current.Resources["Color1"],
+            };
+
+            lstMain = new ListView()
+            {
+                StyleId = "lstMain",
+                HorizontalOptions = LayoutOptions.FillAndExpand,
+                VerticalOptions = LayoutOptions.FillAndExpand,
+                HasUnevenRows = true,
+                SeparatorVisibility = SeparatorVisibility.None,
+                BackgroundColor = (Color)Application.Current.Resources["Color3"],
+            };
+            lstMain.ItemSelected += lstMain_ItemSelected;
+
+            stkList.Children.Add(lstMain);
+            stkBody.Children.Add(stkList);
+            stkContent.Children.Add(stkBody);
+            scrMain.Content = stkContent;
+            grdMain.Children.Add(scrMain);
+
+            lblLoading = new ActivityIndicator()
+            {
+                StyleId = "lblLoading",
+                IsVisible = true,
+                IsRunning = true,
+                Color = (Color)Application.Current.Resources["Color2"],
+                HorizontalOptions = LayoutOptions.Center,
+                VerticalOptions = LayoutOptions.Center,
+            };
+
+            grdMain.Children.Add(lblLoading);
+            Content = grdMain;
+        }
+
+        /// <summary>
+        /// async void, so an exception thrown by LoadAllScheme is not observed by any caller.
+        /// </summary>
+        protected async override void OnAppearing()
+        {
+            base.OnAppearing();
+            await LoadAllScheme();
+        }
+
+        /// <summary>
+        /// Runs on every appearance. Hides the empty-schemes panel and the list and shows the
+        /// spinner before the request. Nothing happens when DashboardDetail.schemesList is empty,
+        /// so the spinner then stays up.
+        /// </summary>
+        private async Task LoadAllScheme()
+        {
+            stkSchemes.IsVisible = lstMain.IsVisible = false;
+            lblLoading.IsVisible = true;
+            if (DashboardDetail.schemesList.Count > 0)
+            {
+                var xContent = await WebAPIServices.GetAsync("GetAllCustmerPendingAmount?CustomerID=" + App.CustomerDetail.CustomerID);
+
+                // A null or empty response returns with the spinner still visible and both the
+                // list and the empty panel hidden.
+                if (string.IsNullOrEmpty(xContent))
+                    return;
+
+                lblLoading.IsVisible = false;
+
+                // The deserialized result also replaces DashboardDetail.schemesList. If it comes
+                // back empty, later appearances skip the fetch because of the Count check above.
+                DashboardDetail.schemesList = xPaymentHistoryList = JsonConvert.DeserializeObject<List<AllPendingAmount>>(xContent);
+
+                // Clearing first means an empty result leaves no rows from an earlier load.
+                lstMain.ItemsSource = null;
+                // Both the empty panel and the list are shown whatever the count, so the panel
+                // appears even when rows are listed.
+                stkSchemes.IsVisible = lstMain.IsVisible = true;
+                if (xPaymentHistoryList.Count > 0)
+                    lstMain.ItemsSource = xPaymentHistoryList;
+            }
+        }
+
+        private void ContentPage_Appearing(object sender, EventArgs e)
+        {
+        }
+
+        private void ToolbarItem_Clicked(object sender, EventArgs e)
+        {
+
+        }
+
+        private void lstMain_ItemSelected(object sender, SelectedItemChangedEventArgs e)
+        {
+
+        }
+    }
+}

@@ -1,0 +1,45 @@
+using System;
+using System.Collections.Generic;
+using System.Net;
+using System.Net.Http;
+
+namespace Savings.Models
+{
+    public class ChkPayments
+    {
+        public string Result { get; set; }
+        public string TranId { get; set; }
+        public string PaymentId { get; set; }
+        public string PaymentMode { get; set; }
+    }
+    internal class Methods
+    {
+        public string URL = "https://savings-api.example/";
+        public System.Net.Http.HttpClient client = new System.Net.Http.HttpClient();
+        public HttpResponseMessage response;
+        public HttpContent content;
+        public TimeSpan Timeout { set; get; }
+        public string UrlParameters { set; get; }
+        public string GetApi(string Parameter)
+        {
+            try
+            {
+                string strURI = URL + Parameter;
+                WebProxy proxy = new WebProxy(strURI, true);
+                proxy.Credentials = CredentialCache.DefaultCredentials;
+                WebRequest GetRequest = WebRequest.Create(strURI);
+                GetRequest.Credentials = CredentialCache.DefaultCredentials;
+                GetRequest.Proxy = proxy;
+                var responseText = new System.IO.StreamReader(GetRequest.GetResponse().GetResponseStream()).ReadToEnd();
+                return responseText;
+            }
+            catch { return "\"0\""; }
+        }
+    }
+    public class Print
+    {
+        public async void PrintLn(List<string> Ls, string PrinterName)
+        {
+        }
+    }
+}
