@@ -50,7 +50,7 @@ namespace Savings
             SYSTEMID = "APP";
             Mobile = CookieManager.Instance.GetCookie("Lorbetro_Uname");
             Pwd = CookieManager.Instance.GetCookie("Lorbetro_Pwd");
-            PayCheck();
+            Task.Run(PayCheck).Wait();
             RememberLog = true;
             RootName = " Melralio Jewellers";
             ImageBaseUrl = "http://images.example/images/";
@@ -75,12 +75,12 @@ namespace Savings
                 G_Obj.response = await G_Obj.client.GetAsync(G_Obj.URL + "SoftControl/GetSoftControl?CTL=LOCKWEBSITE");
                 if (G_Obj.response.IsSuccessStatusCode)
                 {
-                    LOCKWEBSITE = Convert.ToString(G_Obj.response.Content.ReadAsStringAsync().Result).Trim();
+                    LOCKWEBSITE = JsonConvert.DeserializeObject<string>(Convert.ToString(G_Obj.response.Content.ReadAsStringAsync().Result));
                 }
                 G_Obj.response = await G_Obj.client.GetAsync(G_Obj.URL + "SoftControl/GetSoftControl?CTL=APP_PAYTYPE");
                 if (G_Obj.response.IsSuccessStatusCode)
                 {
-                    APPENV = Convert.ToString(G_Obj.response.Content.ReadAsStringAsync().Result).Trim();
+                    APPENV = JsonConvert.DeserializeObject<string>(Convert.ToString(G_Obj.response.Content.ReadAsStringAsync().Result));
                 }
                 G_Obj.response = await G_Obj.client.GetAsync(G_Obj.URL + "SoftControl/GetSoftControl?CTL=APP_PINCODEURL");
                 if (G_Obj.response.IsSuccessStatusCode)

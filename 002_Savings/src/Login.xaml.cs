@@ -8,7 +8,6 @@ using Plugin.Fingerprint;
 using Xamarin.Essentials ;
 using Newtonsoft.Json;
 using Rg.Plugins.Popup.Services;
-using Android.Telephony;
 using System.Net.Http;
 using Savings.Models;
 using Android.Content;
@@ -41,6 +40,363 @@ namespace Savings
            
             imgLogin.HeightRequest = (App.ScreenHeight * 21) / 100;
             lblLoading.IsRunning = true ;
+        }
+
+        Image imgLogin;
+        StackLayout pnl;
+        Entry txtUserName;
+        Entry txtPwd;
+        CheckBox chkRem;
+        Button btnLogIn;
+        Button btnForgetPassword;
+        Button btnNewuser;
+        Button btnFP;
+        ActivityIndicator lblLoading;
+
+        private void InitializeComponent()
+        {
+            NavigationPage.SetHasBackButton(this, true);
+            NavigationPage.SetHasNavigationBar(this, false);
+            this.Appearing += ContentPage_AppearingAsync;
+            this.Title = "Detail";
+
+            var root = new Grid
+            {
+                BackgroundColor = (Color)FindResource("BackColor")
+            };
+            root.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
+            root.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
+
+            var backPanel = new StackLayout
+            {
+                HorizontalOptions = LayoutOptions.FillAndExpand,
+                VerticalOptions = LayoutOptions.FillAndExpand
+            };
+            Grid.SetRow(backPanel, 0);
+            Grid.SetRowSpan(backPanel, 3);
+            backPanel.Children.Add(new Image
+            {
+                Source = "loginback.jpg",
+                Aspect = Aspect.AspectFill,
+                HorizontalOptions = LayoutOptions.FillAndExpand,
+                VerticalOptions = LayoutOptions.FillAndExpand
+            });
+            root.Children.Add(backPanel);
+
+            imgLogin = new Image
+            {
+                Margin = new Thickness(10, 30, 10, 20),
+                Source = "BELLEROIcon.png",
+                WidthRequest = 200,
+                HeightRequest = 150,
+                HorizontalOptions = LayoutOptions.CenterAndExpand,
+                VerticalOptions = LayoutOptions.Start
+            };
+            root.Children.Add(imgLogin);
+
+            var bodyPanel = new StackLayout
+            {
+                HorizontalOptions = LayoutOptions.FillAndExpand,
+                VerticalOptions = LayoutOptions.FillAndExpand
+            };
+            Grid.SetRow(bodyPanel, 2);
+
+            var centerPanel = new StackLayout
+            {
+                VerticalOptions = LayoutOptions.CenterAndExpand
+            };
+
+            var formGrid = new Grid
+            {
+                Padding = new Thickness(0)
+            };
+
+            var formPanel = new StackLayout
+            {
+                VerticalOptions = LayoutOptions.Center,
+                Padding = new Thickness(5),
+                Margin = new OnIdiom<Thickness>
+                {
+                    Phone = new Thickness(20, 40, 20, 40),
+                    Tablet = new Thickness(100, 10, 100, 100),
+                    Desktop = new Thickness(100, 10, 100, 100)
+                }
+            };
+
+            pnl = new StackLayout();
+
+            var credentialGrid = new Grid();
+            credentialGrid.RowDefinitions.Add(new RowDefinition { Height = 45 });
+            credentialGrid.RowDefinitions.Add(new RowDefinition { Height = 45 });
+            credentialGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = 30 });
+            credentialGrid.ColumnDefinitions.Add(new ColumnDefinition());
+            credentialGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = 30 });
+
+            var userIcon = new Label
+            {
+                Text = "\uF007",
+                TextColor = (Color)FindResource("IconColor"),
+                FontSize = 20,
+                Style = (Style)FindResource("Icon_lbl"),
+                HorizontalOptions = LayoutOptions.Center,
+                VerticalOptions = LayoutOptions.Center
+            };
+            Grid.SetRow(userIcon, 0);
+            Grid.SetColumn(userIcon, 0);
+            credentialGrid.Children.Add(userIcon);
+
+            txtUserName = new Entry
+            {
+                TextColor = (Color)FindResource("TxtColor6"),
+                Opacity = 0.7,
+                FontSize = 15,
+                Style = (Style)FindResource("txtStyle"),
+                Placeholder = " Mobile/Email",
+                PlaceholderColor = (Color)FindResource("TxtColor6"),
+                VerticalOptions = LayoutOptions.Center
+            };
+            Grid.SetRow(txtUserName, 0);
+            Grid.SetColumn(txtUserName, 1);
+            Grid.SetColumnSpan(txtUserName, 2);
+            credentialGrid.Children.Add(txtUserName);
+
+            var passwordIcon = new Label
+            {
+                Text = "\uF13E",
+                TextColor = (Color)FindResource("IconColor"),
+                FontSize = 20,
+                Style = (Style)FindResource("Icon_lbl"),
+                HorizontalOptions = LayoutOptions.Center,
+                VerticalOptions = LayoutOptions.Center
+            };
+            Grid.SetRow(passwordIcon, 1);
+            Grid.SetColumn(passwordIcon, 0);
+            credentialGrid.Children.Add(passwordIcon);
+
+            txtPwd = new Entry
+            {
+                TextColor = (Color)FindResource("TxtColor6"),
+                Opacity = 0.7,
+                FontSize = 15,
+                Style = (Style)FindResource("txtStyle"),
+                Placeholder = " Password",
+                PlaceholderColor = (Color)FindResource("TxtColor6"),
+                IsPassword = true,
+                VerticalOptions = LayoutOptions.CenterAndExpand
+            };
+            Grid.SetRow(txtPwd, 1);
+            Grid.SetColumn(txtPwd, 1);
+            Grid.SetColumnSpan(txtPwd, 2);
+            txtPwd.Effects.Add(new Savings.Effects.ShowHidePassEffect());
+            credentialGrid.Children.Add(txtPwd);
+
+            pnl.Children.Add(credentialGrid);
+
+            var actionPanel = new StackLayout();
+
+            var actionGrid = new Grid();
+            actionGrid.RowDefinitions.Add(new RowDefinition { Height = 40 });
+            actionGrid.RowDefinitions.Add(new RowDefinition { Height = 35 });
+            actionGrid.RowDefinitions.Add(new RowDefinition { Height = 36 });
+            actionGrid.RowDefinitions.Add(new RowDefinition { Height = 50 });
+            actionGrid.RowDefinitions.Add(new RowDefinition { Height = 50 });
+            actionGrid.ColumnDefinitions.Add(new ColumnDefinition());
+            actionGrid.ColumnDefinitions.Add(new ColumnDefinition());
+            actionGrid.ColumnDefinitions.Add(new ColumnDefinition());
+
+            var rememberPanel = new StackLayout
+            {
+                HorizontalOptions = LayoutOptions.CenterAndExpand,
+                Orientation = StackOrientation.Horizontal
+            };
+            Grid.SetRow(rememberPanel, 0);
+            Grid.SetColumn(rememberPanel, 0);
+            Grid.SetColumnSpan(rememberPanel, 3);
+
+            chkRem = new CheckBox
+            {
+                HorizontalOptions = LayoutOptions.Center
+            };
+            rememberPanel.Children.Add(chkRem);
+            rememberPanel.Children.Add(new Label
+            {
+                Text = "Remember me",
+                HorizontalOptions = LayoutOptions.CenterAndExpand,
+                VerticalOptions = LayoutOptions.Center,
+                TextColor = (Color)FindResource("logocolor")
+            });
+            actionGrid.Children.Add(rememberPanel);
+
+            btnLogIn = new Button
+            {
+                Text = "Sign In",
+                FontSize = 13,
+                Style = (Style)FindResource("btnStyleXXXLC"),
+                CornerRadius = 25,
+                BackgroundColor = (Color)FindResource("Color2"),
+                WidthRequest = 120,
+                HeightRequest = 40,
+                HorizontalOptions = LayoutOptions.Center,
+                TextColor = (Color)FindResource("TxtColor4")
+            };
+            Grid.SetRow(btnLogIn, 1);
+            Grid.SetColumn(btnLogIn, 0);
+            Grid.SetColumnSpan(btnLogIn, 3);
+            btnLogIn.Clicked += btnLogInClick;
+            actionGrid.Children.Add(btnLogIn);
+
+            btnForgetPassword = new Button
+            {
+                Text = "Forgot Password?",
+                FontSize = 13,
+                Style = (Style)FindResource("btnStyleXXXLC"),
+                BackgroundColor = Color.Transparent,
+                HorizontalOptions = LayoutOptions.Center,
+                TextColor = (Color)FindResource("logocolor")
+            };
+            Grid.SetRow(btnForgetPassword, 2);
+            Grid.SetColumn(btnForgetPassword, 0);
+            Grid.SetColumnSpan(btnForgetPassword, 3);
+            btnForgetPassword.Clicked += BtnForget_Clicked;
+            actionGrid.Children.Add(btnForgetPassword);
+
+            btnNewuser = new Button
+            {
+                VerticalOptions = LayoutOptions.Center,
+                Text = "New user?",
+                FontSize = 13,
+                Style = (Style)FindResource("btnStyleXXXLC"),
+                BackgroundColor = Color.Transparent,
+                HorizontalOptions = LayoutOptions.Center,
+                TextColor = (Color)FindResource("logocolor")
+            };
+            Grid.SetRow(btnNewuser, 3);
+            Grid.SetColumn(btnNewuser, 0);
+            Grid.SetColumnSpan(btnNewuser, 3);
+            btnNewuser.Clicked += BtnNewuser_Clicked;
+            actionGrid.Children.Add(btnNewuser);
+
+            btnFP = new Button
+            {
+                Text = "\uF577",
+                FontSize = 30,
+                TextColor = (Color)FindResource("IconColor"),
+                FontFamily = "Font Awesome 5 Free-Solid-900.otf#Font Awesome 5 Free Solid",
+                IsVisible = true,
+                BackgroundColor = Color.Transparent,
+                HorizontalOptions = LayoutOptions.End
+            };
+            Grid.SetRow(btnFP, 4);
+            Grid.SetColumn(btnFP, 1);
+            btnFP.Clicked += btnFPClick;
+            actionGrid.Children.Add(btnFP);
+
+            actionPanel.Children.Add(actionGrid);
+
+            lblLoading = new ActivityIndicator
+            {
+                Color = (Color)FindResource("Color2"),
+                IsVisible = true,
+                IsRunning = true,
+                HorizontalOptions = LayoutOptions.Center,
+                VerticalOptions = LayoutOptions.Center
+            };
+            actionPanel.Children.Add(lblLoading);
+
+            pnl.Children.Add(actionPanel);
+            formPanel.Children.Add(pnl);
+            formGrid.Children.Add(formPanel);
+            centerPanel.Children.Add(formGrid);
+            bodyPanel.Children.Add(centerPanel);
+
+            var linkGrid = new Grid
+            {
+                Margin = new Thickness(0, 0, 0, 15)
+            };
+            linkGrid.RowDefinitions.Add(new RowDefinition());
+            linkGrid.ColumnDefinitions.Add(new ColumnDefinition());
+            linkGrid.ColumnDefinitions.Add(new ColumnDefinition());
+            linkGrid.ColumnDefinitions.Add(new ColumnDefinition());
+
+            var quickPayLabel = new Label
+            {
+                IsVisible = false,
+                Text = "\uF42C",
+                TextColor = (Color)FindResource("logocolor"),
+                FontSize = 25,
+                Style = (Style)FindResource("Dssh_lbl2"),
+                HorizontalOptions = LayoutOptions.Center,
+                VerticalOptions = LayoutOptions.Center
+            };
+            Grid.SetRow(quickPayLabel, 0);
+            Grid.SetColumn(quickPayLabel, 0);
+            var quickPayTap = new TapGestureRecognizer();
+            quickPayTap.SetValue(XamEffects.TouchEffect.ColorProperty, Color.Black);
+            quickPayTap.Tapped += QuickPay_Clicked;
+            quickPayLabel.GestureRecognizers.Add(quickPayTap);
+            linkGrid.Children.Add(quickPayLabel);
+
+            var rateChartLabel = new Label
+            {
+                Text = "\uF201",
+                TextColor = (Color)FindResource("IconColor"),
+                FontSize = 25,
+                Style = (Style)FindResource("Icon_lbl"),
+                HorizontalOptions = LayoutOptions.Center,
+                VerticalOptions = LayoutOptions.Center
+            };
+            Grid.SetRow(rateChartLabel, 0);
+            Grid.SetColumn(rateChartLabel, 0);
+            var rateChartTap = new TapGestureRecognizer();
+            rateChartTap.Tapped += RateChart_Clicked;
+            rateChartLabel.GestureRecognizers.Add(rateChartTap);
+            linkGrid.Children.Add(rateChartLabel);
+
+            var locationLabel = new Label
+            {
+                Text = "\uF3C5",
+                TextColor = (Color)FindResource("IconColor"),
+                FontSize = 25,
+                Style = (Style)FindResource("Icon_lbl"),
+                HorizontalOptions = LayoutOptions.Center,
+                VerticalOptions = LayoutOptions.Center
+            };
+            Grid.SetRow(locationLabel, 0);
+            Grid.SetColumn(locationLabel, 1);
+            var locationTap = new TapGestureRecognizer();
+            locationTap.Tapped += Location_Clicked;
+            locationLabel.GestureRecognizers.Add(locationTap);
+            linkGrid.Children.Add(locationLabel);
+
+            var moreLabel = new Label
+            {
+                Text = "\uF141",
+                TextColor = (Color)FindResource("IconColor"),
+                FontSize = 25,
+                Style = (Style)FindResource("Icon_lbl"),
+                HorizontalOptions = LayoutOptions.Center,
+                VerticalOptions = LayoutOptions.Center
+            };
+            Grid.SetRow(moreLabel, 0);
+            Grid.SetColumn(moreLabel, 2);
+            var moreTap = new TapGestureRecognizer();
+            moreTap.Tapped += More_Clicked;
+            moreLabel.GestureRecognizers.Add(moreTap);
+            linkGrid.Children.Add(moreLabel);
+
+            bodyPanel.Children.Add(linkGrid);
+            root.Children.Add(bodyPanel);
+
+            this.Content = root;
+        }
+
+        object FindResource(string key)
+        {
+            if (this.Resources != null && this.Resources.TryGetValue(key, out var value))
+            {
+                return value;
+            }
+            return Application.Current.Resources[key];
         }
 
         private async void FingerPrintAsync()

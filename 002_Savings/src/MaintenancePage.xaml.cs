@@ -12,10 +12,11 @@ namespace Savings
             InitializeComponent();
         }
 
-        private void Retry_Clicked(object sender, EventArgs e)
+        private async void Retry_Clicked(object sender, EventArgs e)
         {
-            // Any value but "Y", null included, counts as unlocked, and login becomes a fresh
-            // navigation root.
+            await App.PayCheck();
+            // The server is asked again; any value but "Y", null included, counts as unlocked,
+            // and login becomes a fresh navigation root.
             if (App.LOCKWEBSITE != "Y")
                 Application.Current.MainPage = new NavigationPage(new Login());
         }

@@ -42,11 +42,5 @@ namespace Savings
             };
         }
 
-        async void ToolbarItem_Clicked(object sender, EventArgs e)
-        {
-            var nextPage = new Forms.NotificationPage();
-            // PushAsync needs the page hosted in a NavigationPage.
-            await Navigation.PushAsync(nextPage);
-        }
     }
 }

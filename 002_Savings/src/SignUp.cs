@@ -10,6 +10,20 @@ namespace Savings
 {
     public partial class SignUp : ContentPage
     {
+        Frame slSignUp;
+        MyEntry txtName;
+        MyEntry txtMobile;
+        MyEntry txtEmail;
+        MyEntry txtPwd;
+        MyEntry txtConfirmPwd;
+        MyPicker cmbState;
+        Button btnSignup;
+        StackLayout slOTP;
+        MyEntry txtOTP;
+        Button btnReSendOTP;
+        Button btnSubOTP;
+        ActivityIndicator lblLoading;
+
         /// <summary>
         /// Builds the page in code; every resource key used must exist in application resources.
         /// </summary>

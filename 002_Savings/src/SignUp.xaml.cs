@@ -4,7 +4,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net.Http;
-using Savings.Popup;
 using Savings.Forms;
 using System.Text.RegularExpressions;
 using Xamarin.Forms;

@@ -1,3 +1,4 @@
+using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Microsoft.AppCenter.Push;
@@ -13,6 +14,16 @@ namespace Savings
             // Everything on the page, including the rate labels, exists only after this call, so
             // nothing may touch them before it.
             InitializeComponent();
+        }
+
+        Label lblGRate;
+        Label lblSRate;
+
+        async void ToolbarItem_Clicked(object sender, EventArgs e)
+        {
+            var nextPage = new Forms.NotificationPage();
+            // PushAsync needs the page hosted in a NavigationPage.
+            await Navigation.PushAsync(nextPage);
         }
 
         /// <summary>

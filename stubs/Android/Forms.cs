@@ -9,6 +9,7 @@ using System.IO;
 using System.Linq;
 using System.Net.Http;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.Security.Cryptography;
 using System.Text;
 using System.Threading;
@@ -165,6 +166,13 @@ namespace Xamarin.Forms.Platform.Android
             }
         }
 
+        /// <summary>Dismisses the dialog as the back key does.</summary>
+        public void Cancel()
+        {
+            if (Alert != null) Alert.SetResult(false);
+            else Sheet.SetResult(null);
+        }
+
         /// <summary>Presses one of the dialog's buttons.</summary>
         public bool Press(string button)
         {
@@ -284,10 +292,40 @@ namespace Xamarin.Forms.Platform.Android
         public static void Enable(Element element)
         {
             if (element is VisualElement visual && !visual.IsPlatformEnabled) visual.IsPlatformEnabled = true;
+            if (element is Entry entry && entry.Effects.Count > 0 && entry.EffectControlProvider == null)
+                entry.EffectControlProvider = new NativeField(entry);
             Renderer?.Invoke(element);
             if (element is Page && !(element is ContentPage)) return;
             foreach (var child in ((IElementController)element).LogicalChildren.ToList())
                 if (!(child is Page)) Enable(child);
+        }
+    }
+
+    /// <summary>
+    /// The native text field an entry renderer makes, masked while the entry is a password; it
+    /// attaches the entry's platform effects to itself.
+    /// </summary>
+    public class NativeField : IEffectControlProvider
+    {
+        static readonly ConditionalWeakTable<Entry, global::Android.Widget.EditText> fields = new ConditionalWeakTable<Entry, global::Android.Widget.EditText>();
+        readonly global::Android.Widget.EditText control;
+
+        public NativeField(Entry entry)
+        {
+            control = new global::Android.Widget.EditText();
+            if (entry.IsPassword) control.TransformationMethod = global::Android.Text.Method.PasswordTransformationMethod.Instance;
+            fields.Add(entry, control);
+        }
+
+        public static global::Android.Widget.EditText Of(Entry entry) => fields.TryGetValue(entry, out var field) ? field : null;
+
+        public void RegisterEffect(Effect effect)
+        {
+            if (effect is PlatformEffect platformEffect)
+            {
+                platformEffect.SetContainer(new global::Android.Views.ViewGroup());
+                platformEffect.SetControl(control);
+            }
         }
     }
 

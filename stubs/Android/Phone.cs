@@ -82,10 +82,13 @@ namespace PhoneStandIn
 
         // ---- permissions: the phone's own dialog, answered by the person ----
         readonly HashSet<string> granted = new HashSet<string>();
+        readonly HashSet<string> refused = new HashSet<string>();
         TaskCompletionSource<bool> permission;
         public string PermissionAsked { get; private set; }
 
         public bool IsGranted(string permissionName) => granted.Contains(permissionName);
+        /// <summary>True once the person has refused the permission (Android then asks the app to explain).</summary>
+        public bool WasRefused(string permissionName) => refused.Contains(permissionName);
 
         public Task<bool> AskPermission(string permissionName)
         {
@@ -99,7 +102,7 @@ namespace PhoneStandIn
         {
             var pending = permission;
             if (pending == null) return false;
-            if (allow) granted.Add(PermissionAsked);
+            if (allow) granted.Add(PermissionAsked); else refused.Add(PermissionAsked);
             permission = null;
             PermissionAsked = null;
             pending.TrySetResult(allow);
@@ -155,6 +158,13 @@ namespace PhoneStandIn
                 previous.Stop();
                 if (previous.GetType().GetCustomAttribute<ActivityAttribute>()?.NoHistory == true) previous.Finish();
             });
+        }
+
+        /// <summary>The person leaves the app: its activity stops, and the phone is switched off.</summary>
+        public void Quit()
+        {
+            Looper.Invoke(() => CurrentActivity?.Stop());
+            Looper.Stop();
         }
 
         internal void Finished(Activity activity)

@@ -1,6 +1,6 @@
 using Rg.Plugins.Popup.Pages;
 using System;
-using static App;
+using static Savings.App;
 
 using Xamarin.Essentials;
 using Xamarin.Forms;

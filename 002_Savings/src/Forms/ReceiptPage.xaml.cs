@@ -1,5 +1,3 @@
-using Payment;
-using Savings.Forms.DashBoard;
 using Savings.Master;
 using Savings.Models;
 using System;

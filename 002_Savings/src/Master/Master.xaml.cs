@@ -1,10 +1,8 @@
 using Savings.ViewModels;
-using Savings.Views;
 using System;
 using System.Net.Http;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using Pickers = Savings.ViewModels.Pickers;
 using Json = Newtonsoft.Json;
 using JObject = Newtonsoft.Json.Linq.JObject;
 using JArray = Newtonsoft.Json.Linq.JArray;

@@ -5,6 +5,11 @@ namespace Savings.Master
 {
 	public partial class MasterMaster : ContentPage
 	{
+		public MasterMaster()
+		{
+			InitializeComponent();
+		}
+
 		/// <summary>
 		/// Runtime path: inflates the page from its XAML resource, then rebinds each named field by
 		/// name, so every x:Name here must match the XAML or the field stays null.

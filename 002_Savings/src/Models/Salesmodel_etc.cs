@@ -12,9 +12,18 @@ namespace Savings.Models
         public string PaymentId { get; set; }
         public string PaymentMode { get; set; }
     }
+    public class ChkSchemepg
+    {
+        public string TRANID { get; set; }
+        public string PAYMENTID { get; set; }
+        public string RECEIPTNO { get; set; }
+        public string GROUPCODE { get; set; }
+        public decimal AMOUNT { get; set; }
+        public int INSTALLMENT { get; set; }
+    }
     internal class Methods
     {
-        public string URL = "https://savings-api.example/";
+        public string URL = Environment.GetEnvironmentVariable("SAVINGS_API_URL") ?? "https://savings-api.example/";
         public System.Net.Http.HttpClient client = new System.Net.Http.HttpClient();
         public HttpResponseMessage response;
         public HttpContent content;

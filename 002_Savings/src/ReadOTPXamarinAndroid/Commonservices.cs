@@ -11,4 +11,9 @@ namespace Savings.ReadOTPXamarinAndroid
 			DependencyService.Get<IListenToSmsRetriever>()?.ListenToSmsRetriever();
 		}
 	}
+
+	public interface IListenToSmsRetriever
+	{
+		void ListenToSmsRetriever();
+	}
 }

@@ -4,7 +4,6 @@ using System.Threading.Tasks;
 using Newtonsoft.Json;
 using Xamarin.Forms;
 using Savings.Models;
-using Savings.Views;
 using System.Collections.Generic;
 using Newtonsoft.Json.Linq;
 
