@@ -642,7 +642,7 @@ namespace Savings
         {
             lblLoading.IsVisible = true;
             lblLoading.IsRunning = true;
-            txtUserName.Text = txtUserName.Text.Trim();
+            txtUserName.Text = txtUserName.Text?.Trim();
             Content.IsEnabled = false;
             if (!CrossConnectivity.Current.IsConnected)
             {
@@ -675,7 +675,7 @@ namespace Savings
             if (!await VersionCheckAsync())
             {
                 lblLoading.IsRunning = false;
-                lblLoading.IsRunning = false;
+                lblLoading.IsVisible = false;
                 Content.IsEnabled = true;
                 return;
             }
@@ -708,7 +708,7 @@ namespace Savings
                     App.TOKEN = TOKEN;
                     if ((chkRem.IsChecked))
                     {
-                        if(string.IsNullOrEmpty(txtUserName.Text) && string.IsNullOrEmpty(txtUserName.Text))
+                        if(!string.IsNullOrEmpty(txtUserName.Text) && !string.IsNullOrEmpty(txtPwd.Text))
                         {
 
                         Preferences.Set("MobileNo", App.Mobile.TrimStart().TrimEnd().Trim());

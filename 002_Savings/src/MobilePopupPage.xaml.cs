@@ -196,6 +196,7 @@ namespace Savings
                     if (G_Obj.response.IsSuccessStatusCode)
                     {
                         App.MobileNoUpdated = true;
+                        App.Mobile = txtMobile.Text.ToString();
                         CloseAllPopup();
 
                     }

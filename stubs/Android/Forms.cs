@@ -26,8 +26,17 @@ namespace Xamarin.Forms
         public static void Init(global::Android.Content.Context activity, global::Android.OS.Bundle bundle)
         {
             var phone = Phone.Current;
+            // Each start of the app is a new process: its dependencies are found afresh.
+            var dependencies = typeof(DependencyService);
+            foreach (var name in new[] { "DependencyTypes", "DependencyImplementations" })
+            {
+                var collection = dependencies.GetField(name, BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+                collection.GetType().GetMethod("Clear").Invoke(collection, null);
+            }
+            dependencies.GetField("s_initialized", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
             Device.SetIdiom(TargetIdiom.Phone);
             Device.PlatformServices = new Platform.Android.PhonePlatformServices(phone);
+            Device.Info = new Platform.Android.PhoneDeviceInfo(phone);
             DependencyService.Register<ISystemResourcesProvider, Platform.Android.PhoneSystemResources>();
             Registrar.RegisterAll(new Type[0]);
             Platform.Android.PhonePlatform.Start(phone);
@@ -104,6 +113,16 @@ namespace Xamarin.Forms.Platform.Android
             => new SizeRequest(new Size(Math.Min(widthConstraint, 100), Math.Min(heightConstraint, 40)));
     }
 
+    /// <summary>The display's size and density.</summary>
+    class PhoneDeviceInfo : DeviceInfo
+    {
+        readonly Phone phone;
+        public PhoneDeviceInfo(Phone phone) { this.phone = phone; }
+        public override Size PixelScreenSize => new Size(phone.WidthPixels, phone.HeightPixels);
+        public override Size ScaledScreenSize => new Size(phone.WidthPixels / phone.Density, phone.HeightPixels / phone.Density);
+        public override double ScalingFactor => phone.Density;
+    }
+
     /// <summary>The app's private storage, a folder under the phone's data folder.</summary>
     class PhoneStorage : IIsolatedStorageFile
     {
@@ -176,6 +195,8 @@ namespace Xamarin.Forms.Platform.Android
         /// <summary>Presses one of the dialog's buttons.</summary>
         public bool Press(string button)
         {
+            button = Buttons.FirstOrDefault(b => b == button) ?? Buttons.FirstOrDefault(b => string.Equals(b, button, StringComparison.OrdinalIgnoreCase));
+            if (button == null) return false;
             if (Alert != null)
             {
                 if (button == Alert.Accept) Alert.SetResult(true);

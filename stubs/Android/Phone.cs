@@ -23,6 +23,9 @@ namespace PhoneStandIn
     public sealed class Phone
     {
         static Phone current;
+        static readonly Stopwatch clock = Stopwatch.StartNew();
+        /// <summary>Milliseconds since the phone stand-in was loaded.</summary>
+        public static long Now => clock.ElapsedMilliseconds;
         public static Phone Current => current ?? (current = new Phone(null));
 
         /// <summary>Switches the phone on with its data folder (DEVICE_DATA when none is given).</summary>
@@ -163,6 +166,7 @@ namespace PhoneStandIn
         /// <summary>The person leaves the app: its activity stops, and the phone is switched off.</summary>
         public void Quit()
         {
+            if (Looper.Stopped) return;
             Looper.Invoke(() => CurrentActivity?.Stop());
             Looper.Stop();
         }
@@ -213,15 +217,13 @@ namespace PhoneStandIn
         /// </summary>
         public void WaitIdle(int quietMs = 350, int maxMs = 15000)
         {
-            var sw = Stopwatch.StartNew();
-            var quietSince = sw.ElapsedMilliseconds;
-            while (sw.ElapsedMilliseconds < maxMs)
+            var until = Phone.Now + maxMs;
+            while (Phone.Now < until)
             {
-                Thread.Sleep(10);
-                if (Looper.Busy || HttpWatch.InFlight > 0)
-                    quietSince = sw.ElapsedMilliseconds;
-                else if (sw.ElapsedMilliseconds - quietSince >= quietMs)
+                if (!Looper.Busy && HttpWatch.InFlight == 0 &&
+                    Phone.Now - Math.Max(Looper.LastWork, HttpWatch.LastDone) >= quietMs)
                     return;
+                Thread.Sleep(10);
             }
         }
     }
@@ -243,6 +245,9 @@ namespace PhoneStandIn
         }
 
         public bool IsCurrent => Thread.CurrentThread == thread;
+        /// <summary>When the UI thread last had work (Phone.Now).</summary>
+        public long LastWork => Volatile.Read(ref lastWork);
+        long lastWork = Phone.Now;
         public bool Busy => queue.Count > 0 || Volatile.Read(ref running) > 0 || Ticks > 0;
         /// <summary>Running animations and timers that are about to fire count as work.</summary>
         public int Ticks;
@@ -261,13 +266,18 @@ namespace PhoneStandIn
                 catch (Exception e)
                 {
                     lock (Crashes) Crashes.Add(e);
-                    Console.Error.WriteLine("[phone] the app threw on its UI thread: " + e);
+                    Console.Error.WriteLine("[phone] the app threw on its UI thread: " + e.GetType().Name + ": " + e.Message + " " + e.StackTrace?.Split('\n')[0].Trim());
                 }
-                finally { Interlocked.Decrement(ref running); }
+                finally
+                {
+                    Volatile.Write(ref lastWork, Phone.Now);
+                    Interlocked.Decrement(ref running);
+                }
             }
         }
 
         public void Stop() => queue.CompleteAdding();
+        public bool Stopped => queue.IsAddingCompleted;
 
         public void Post(Action action)
         {
@@ -284,6 +294,7 @@ namespace PhoneStandIn
         public void Invoke(Action action)
         {
             if (IsCurrent) { action(); return; }
+            if (queue.IsAddingCompleted) throw new InvalidOperationException("the phone is switched off");
             Exception error = null;
             using (var done = new ManualResetEventSlim())
             {
@@ -311,7 +322,9 @@ namespace PhoneStandIn
     {
         static int inFlight;
         static int started;
+        static long lastDone;
         public static int InFlight => Volatile.Read(ref inFlight);
+        public static long LastDone => Volatile.Read(ref lastDone);
 
         public static void Start()
         {
@@ -322,7 +335,11 @@ namespace PhoneStandIn
                     listener.Subscribe(new Observer<KeyValuePair<string, object>>(e =>
                     {
                         if (e.Key == "System.Net.Http.HttpRequestOut.Start") Interlocked.Increment(ref inFlight);
-                        else if (e.Key == "System.Net.Http.HttpRequestOut.Stop") Interlocked.Decrement(ref inFlight);
+                        else if (e.Key == "System.Net.Http.HttpRequestOut.Stop")
+                        {
+                            Volatile.Write(ref lastDone, Phone.Now);
+                            Interlocked.Decrement(ref inFlight);
+                        }
                     }), (name, a, b) => true);
             }));
         }

@@ -88,6 +88,7 @@ namespace DeviceStandIn
 
         public string Screen()
         {
+            if (Phone.Looper.Stopped) return "(the phone is switched off)";
             Phone.WaitIdle();
             var text = Phone.Looper.Invoke(() => DeviceStandIn.Screen.Read(Phone, browser).ToString());
             var lines = new List<string> { text };

@@ -202,17 +202,21 @@ namespace SavingsApi
 
         // ---- loading ----
 
+        static readonly JsonSerializerOptions Options = new JsonSerializerOptions
+        {
+            PropertyNameCaseInsensitive = true,
+            ReadCommentHandling = JsonCommentHandling.Skip,
+            AllowTrailingCommas = true,
+            NumberHandling = JsonNumberHandling.AllowReadingFromString,
+            Converters = { new SeedDateConverter() },
+        };
+
+        /// <summary>Keeps the state in a file (the --state option), so the next start goes on from it.</summary>
+        public void Save(string stateFile) => File.WriteAllText(stateFile, JsonSerializer.Serialize(this, Options));
+
         public static Data Load(string seedFile)
         {
-            var options = new JsonSerializerOptions
-            {
-                PropertyNameCaseInsensitive = true,
-                ReadCommentHandling = JsonCommentHandling.Skip,
-                AllowTrailingCommas = true,
-                NumberHandling = JsonNumberHandling.AllowReadingFromString,
-                Converters = { new SeedDateConverter() },
-            };
-            var data = JsonSerializer.Deserialize<Data>(File.ReadAllText(seedFile), options)
+            var data = JsonSerializer.Deserialize<Data>(File.ReadAllText(seedFile), Options)
                        ?? throw new InvalidDataException(seedFile + ": empty seed");
             data.SoftControls = new Dictionary<string, string>(data.SoftControls ?? new Dictionary<string, string>(), StringComparer.OrdinalIgnoreCase);
             foreach (var a in data.Members.SelectMany(m => m.Accounts))

@@ -30,6 +30,7 @@ namespace SavingsApi
         static readonly JsonSerializerOptions Out = new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
         static readonly JsonNodeOptions Caseless = new JsonNodeOptions { PropertyNameCaseInsensitive = true };
         WebApplication app;
+        string stateFile;
 
         /// <summary>The in-memory state; lock it while changing it under a running server.</summary>
         public Data Data { get; }
@@ -41,12 +42,13 @@ namespace SavingsApi
 
         /// <summary>Starts listening on 127.0.0.1 (port 0 = a free port) and returns once listening.
         /// The seed defaults to seed.json beside the assembly.</summary>
-        public static SavingsApiServer Start(string url, string seedFile = null)
+        public static SavingsApiServer Start(string url, string seedFile = null, string stateFile = null)
         {
             var uri = new Uri(url);
             if (uri.Scheme != "http" || (uri.Host != "127.0.0.1" && uri.Host != "localhost"))
                 throw new ArgumentException("The server listens on http://127.0.0.1 only.", nameof(url));
-            var server = new SavingsApiServer(Data.Load(seedFile ?? Path.Combine(AppContext.BaseDirectory, "seed.json")));
+            var server = new SavingsApiServer(Data.Load(stateFile != null && File.Exists(stateFile) ? stateFile : seedFile ?? Path.Combine(AppContext.BaseDirectory, "seed.json")));
+            server.stateFile = stateFile;
             var builder = WebApplication.CreateSlimBuilder(new WebApplicationOptions { Args = Array.Empty<string>(), ContentRootPath = AppContext.BaseDirectory });
             builder.Logging.ClearProviders();
             builder.Services.Configure<ConsoleLifetimeOptions>(o => o.SuppressStatusMessages = true);
@@ -102,7 +104,7 @@ namespace SavingsApi
                     BaseUrl = ctx.Request.Scheme + "://" + ctx.Request.Host + ctx.Request.PathBase + "/",
                 };
                 Answer a;
-                try { lock (Data) a = handler(req); }
+                try { lock (Data) { a = handler(req); if (stateFile != null && verb != "GET") Data.Save(stateFile); } }
                 catch (JsonException) { a = Fail(400, "The body is not the JSON expected"); }
                 ctx.Response.StatusCode = a.Status;
                 ctx.Response.ContentType = "application/json; charset=utf-8";
@@ -210,13 +212,15 @@ namespace SavingsApi
                 return m == null ? Fail(404, "No such member") : Ok(m.UUID ?? "");
             });
 
-            // OTPs: a new one per request, kept for the mobile and handed back (the app compares it).
+            // OTPs: a new one per request, kept for the mobile and handed back (the app compares it);
+            // the SMS it would send is printed.
             Func<Req, Answer> otp = r =>
             {
                 var mobile = r.Q("Mobile");
                 if (mobile.Length == 0) return Fail(400, "Mobile is required");
                 var code = RandomNumberGenerator.GetInt32(100000, 1000000).ToString(Inv);
                 Data.Otps[mobile] = code;
+                Console.WriteLine("sms to " + mobile + ": your OTP is " + code);
                 return Ok(code);
             };
             Map("GET", "UserMaster/SendOTPSMS", otp);
@@ -474,14 +478,15 @@ namespace SavingsApi
     {
         static int Main(string[] args)
         {
-            string url = "http://127.0.0.1:5080", seed = null;
+            string url = "http://127.0.0.1:5080", seed = null, state = null;
             for (int i = 0; i < args.Length; i++)
             {
                 if (args[i] == "--url" && i + 1 < args.Length) url = args[++i];
                 else if (args[i] == "--seed" && i + 1 < args.Length) seed = args[++i];
-                else { Console.Error.WriteLine("usage: SavingsApi [--url http://127.0.0.1:5080] [--seed seed.json]"); return 2; }
+                else if (args[i] == "--state" && i + 1 < args.Length) state = args[++i];
+                else { Console.Error.WriteLine("usage: SavingsApi [--url http://127.0.0.1:5080] [--seed seed.json] [--state state.json]"); return 2; }
             }
-            var server = SavingsApiServer.Start(url, seed);
+            var server = SavingsApiServer.Start(url, seed, state);
             Console.WriteLine(server.Url);
             Console.Out.Flush();
             server.WaitForStopSignal();
