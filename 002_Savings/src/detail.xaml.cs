@@ -14,6 +14,8 @@ namespace Savings
             // Everything on the page, including the rate labels, exists only after this call, so
             // nothing may touch them before it.
             InitializeComponent();
+            lblGRate.Text = App.rate.GRate;
+            lblSRate.Text = App.rate.SRate;
         }
 
         Label lblGRate;

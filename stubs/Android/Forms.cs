@@ -26,7 +26,8 @@ namespace Xamarin.Forms
         public static void Init(global::Android.Content.Context activity, global::Android.OS.Bundle bundle)
         {
             var phone = Phone.Current;
-            // Each start of the app is a new process: its dependencies are found afresh.
+            // Each start of the app is a new process: its dependencies are found afresh, and its
+            // animations beat on its own UI thread.
             var dependencies = typeof(DependencyService);
             foreach (var name in new[] { "DependencyTypes", "DependencyImplementations" })
             {
@@ -34,6 +35,7 @@ namespace Xamarin.Forms
                 collection.GetType().GetMethod("Clear").Invoke(collection, null);
             }
             dependencies.GetField("s_initialized", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+            typeof(Ticker).GetField("s_ticker", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             Device.SetIdiom(TargetIdiom.Phone);
             Device.PlatformServices = new Platform.Android.PhonePlatformServices(phone);
             Device.Info = new Platform.Android.PhoneDeviceInfo(phone);
@@ -228,6 +230,8 @@ namespace Xamarin.Forms.Platform.Android
         {
             phone.Looper.AfterWork -= Render;
             phone.Looper.AfterWork += Render;
+            shown = new List<Page>();
+            lock (dialogs) dialogs.Clear();
             MessagingCenter.Unsubscribe<Page, AlertArguments>(sink, Page.AlertSignalName);
             MessagingCenter.Unsubscribe<Page, ActionSheetArguments>(sink, Page.ActionSheetSignalName);
             MessagingCenter.Subscribe<Page, AlertArguments>(sink, Page.AlertSignalName,

@@ -215,7 +215,7 @@ namespace PhoneStandIn
         /// request in flight, for a quiet spell; or until it waits for the person (an alert, the
         /// fingerprint sensor, a permission dialog).
         /// </summary>
-        public void WaitIdle(int quietMs = 350, int maxMs = 15000)
+        public void WaitIdle(int quietMs = 120, int maxMs = 15000)
         {
             var until = Phone.Now + maxMs;
             while (Phone.Now < until)

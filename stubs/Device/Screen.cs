@@ -165,7 +165,8 @@ namespace DeviceStandIn
                     var field = NativeField.Of(entry);
                     var masked = field != null ? field.TransformationMethod != null : entry.IsPassword;
                     var value = masked ? new string('*', (entry.Text ?? "").Length) : entry.Text;
-                    item = new Item { Element = entry, Text = "[" + Clean(entry.Placeholder) + ": " + value + "]" + (field?.EndIcon > 0 ? (masked ? " (eye: hidden)" : " (eye: shown)") : ""), Names = { Clean(entry.Placeholder) } };
+                    var title = string.IsNullOrWhiteSpace(entry.Placeholder) ? Before(entry) : Clean(entry.Placeholder);
+                    item = new Item { Element = entry, Text = "[" + title + ": " + value + "]" + (field?.EndIcon > 0 ? (masked ? " (eye: hidden)" : " (eye: shown)") : ""), Names = { title } };
                     break;
                 case Editor editor:
                     item = new Item { Element = editor, Text = "[" + Clean(editor.Placeholder) + ": " + editor.Text + "]", Names = { Clean(editor.Placeholder) } };
@@ -227,6 +228,14 @@ namespace DeviceStandIn
                 Walk(child, reachable, row, indent);
         }
 
+        /// <summary>A field without placeholder is named by the label just before it.</summary>
+        static string Before(View field)
+        {
+            var siblings = (field.Parent as Layout<View>)?.Children.ToList();
+            var at = siblings?.IndexOf(field) ?? 0;
+            return at > 0 && siblings[at - 1] is Label label ? Clean(label.Text) : "";
+        }
+
         /// <summary>A check box's caption: the label that follows it.</summary>
         static string Caption(CheckBox check, HashSet<Label> captions)
         {
@@ -258,6 +267,7 @@ namespace DeviceStandIn
         {
             var candidates = Items.Where(kind).ToList();
             var key = target.Trim();
+            candidates.ForEach(i => i.Names.RemoveAll(string.IsNullOrEmpty));
             var found = candidates.Where(i => i.Names.Any(n => n.Trim() == key)).ToList();
             if (found.Count == 0) found = candidates.Where(i => i.Names.Any(n => string.Equals(n.Trim(), key, StringComparison.OrdinalIgnoreCase))).ToList();
             if (found.Count == 0) found = candidates.Where(i => i.Names.Any(n => n.IndexOf(key, StringComparison.OrdinalIgnoreCase) >= 0)).ToList();

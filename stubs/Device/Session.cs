@@ -259,13 +259,13 @@ namespace DeviceStandIn
             action(item);
         });
 
-        /// <summary>Splits "target text" where the target is the longest prefix naming an element.</summary>
+        /// <summary>Splits "target text" where the target is the longest prefix naming an element (all of it: no text).</summary>
         void Split(string rest, Func<Item, bool> kind, Action<string, string> action)
         {
             var words = rest.Split(' ');
             Phone.WaitIdle();
             var screen = Phone.Looper.Invoke(() => DeviceStandIn.Screen.Read(Phone, browser));
-            for (var n = words.Length - 1; n >= 1; n--)
+            for (var n = words.Length; n >= 1; n--)
             {
                 var target = string.Join(" ", words.Take(n));
                 if (screen.Find(target, kind) != null) { action(target, string.Join(" ", words.Skip(n))); return; }

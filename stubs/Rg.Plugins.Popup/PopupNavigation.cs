@@ -166,7 +166,16 @@ namespace Rg.Plugins.Popup.Services
             }
         }
 
-        static Task OnUiThread(Func<Task> work) => Device.IsInvokeRequired ? Device.InvokeOnMainThreadAsync(work) : work();
+        static Task OnUiThread(Func<Task> work) => Device.IsInvokeRequired ? Device.InvokeOnMainThreadAsync(() => Busy(work)) : Busy(work);
+
+        /// <summary>A popup coming or going, animations and hooks included, is work on the UI thread.</summary>
+        static async Task Busy(Func<Task> work)
+        {
+            var looper = PhoneStandIn.Phone.Current.Looper;
+            System.Threading.Interlocked.Increment(ref looper.Ticks);
+            try { await work(); }
+            finally { System.Threading.Interlocked.Decrement(ref looper.Ticks); }
+        }
     }
 }
 

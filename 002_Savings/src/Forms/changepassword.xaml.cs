@@ -40,7 +40,7 @@ namespace Savings.Forms
             lblLoading.IsVisible = false;
             try
             {
-                if (txtoldpassword.Text == null)
+                if (string.IsNullOrEmpty(txtoldpassword.Text))
                 {
                     await DisplayAlert("Info", "Existing Password Required!", "OK");
                     return;
@@ -50,13 +50,13 @@ namespace Savings.Forms
                     await DisplayAlert("Info", "Existing Password does not match", "OK"); return;
                 }
 
-                if (txtnewpassword.Text == null)
+                if (string.IsNullOrEmpty(txtnewpassword.Text))
                 {
                     await DisplayAlert("Info", "New Password Required!", "ok");
                     return;                    
                 }
 
-                if (txtretypepassword.Text == null)
+                if (string.IsNullOrEmpty(txtretypepassword.Text))
                 {
                     await DisplayAlert("Info", "Confirm Password Required!", "ok");
                     return;                    
@@ -90,13 +90,13 @@ namespace Savings.Forms
                 try
                 {
                     G_Obj.response = await G_Obj.client.PutAsync(G_Obj.URL + postUrl, new StringContent("", Encoding.UTF8, "application/json"));
+                    lblLoading.IsVisible = false; lblLoading.IsRunning = false; ;
                     if (G_Obj.response.IsSuccessStatusCode)
                     {
+                        await DisplayAlert(RootName, "Password Changed.", "OK");
                         Login page = new Login();
                         Xamarin.Forms.Application.Current.MainPage = new NavigationPage(page);
                     }
-                    lblLoading.IsVisible = false; lblLoading.IsRunning = false; ;
-                    await DisplayAlert(RootName, "Password Changed.", "OK");
                 }
                 catch (Exception ex)
                 {

@@ -1,3 +1,5 @@
+using Rg.Plugins.Popup.Services;
+using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
@@ -8,6 +10,32 @@ namespace Savings.Master
 		public MasterMaster()
 		{
 			InitializeComponent();
+		}
+
+		/// <summary>The menu shows the company, the member and the support contact each time it opens.</summary>
+		protected override void OnParentSet()
+		{
+			base.OnParentSet();
+			if (Parent is MasterDetailPage master)
+				master.IsPresentedChanged += (sender, e) =>
+				{
+					lblCompany.Text = App.cmpProfile.CNAME;
+					lblUser.Text = App.userProfile.PNAME;
+					lblMobile.Text = App.Mobile;
+					lblCall.Text = Master.support.Mobile;
+				};
+		}
+
+		private void btnpwd_Clicked(object sender, EventArgs e)
+		{
+			MasterDetailPage master = (MasterDetailPage)Parent;
+			master.Detail.Navigation.PushAsync(new Forms.changepassword());
+			master.IsPresented = false;
+		}
+
+		private async void Support_Tapped(object sender, EventArgs e)
+		{
+			await PopupNavigation.Instance.PushAsync(new Forms.phonepop(Master.support.Mobile, Master.support.Email));
 		}
 
 		/// <summary>
