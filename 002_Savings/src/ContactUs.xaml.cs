@@ -115,8 +115,9 @@ namespace Savings
         {
             CmpProfile d = lstMain.SelectedItem as CmpProfile;
             // SelectedItem is cleared right after so tapping the same entry again raises
-            // ItemSelected; clearing it raises the event with a null item, which is passed to
-            // ContactOption.
+            // ItemSelected; clearing it raises the event with a null item, which is ignored.
+            if (d == null)
+                return;
             Rg.Plugins.Popup.Services.PopupNavigation.Instance.PushAsync(new ContactOption(d));
             lstMain.SelectedItem = null;
         }

@@ -109,7 +109,7 @@ namespace Savings
                     GenMap();
                     lblMap.IsVisible = true;
                 }
-                else if (status == Plugin.Permissions.Abstractions.PermissionStatus.Unknown)
+                else
                 {
                     lblMap.IsVisible = true;
                 }

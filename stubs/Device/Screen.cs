@@ -155,6 +155,10 @@ namespace DeviceStandIn
                     var caption = Clean(button.Text);
                     item = new Item { Element = button, Text = "(" + caption + ")", Names = { caption } };
                     break;
+                case Image image when Tappable(image) != null:
+                    var file = (image.Source as FileImageSource)?.File ?? image.Source?.ToString() ?? "";
+                    item = new Item { Element = image, Text = "(image " + file + ")", Names = { file, System.IO.Path.GetFileNameWithoutExtension(file) } };
+                    break;
                 case ImageButton imageButton:
                     item = new Item { Element = imageButton, Text = "(image button)", Names = { "image button" } };
                     break;

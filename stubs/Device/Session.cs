@@ -248,11 +248,15 @@ namespace DeviceStandIn
             Phone.WaitIdle();
             try { Phone.Looper.Invoke(action); }
             catch (AggregateException e) when (e.InnerException is DeviceException d) { throw d; }
+            // What the app throws while handling the person's touch is the app's crash.
+            catch (AggregateException e) { lock (Phone.Crashes) Phone.Crashes.Add(e.InnerException); }
             Phone.WaitIdle();
         }
 
         void Act(string target, Func<Item, bool> kind, Action<Item> action) => Ui(() =>
         {
+            if (PhonePlatform.Dialog != null || Phone.FingerPrompt != null || Phone.PermissionAsked != null)
+                throw new DeviceException("a dialog is open: answer it first");
             var item = DeviceStandIn.Screen.Read(Phone, browser).Find(target, kind);
             if (item == null) throw new DeviceException("nothing on screen is called " + target.Trim());
             if (item.Element is VisualElement v && !Enabled(v) && !(item.Element is Page)) throw new DeviceException(target.Trim() + " is disabled");
