@@ -52,6 +52,7 @@ namespace Savings.Tests
         protected string SignIn(string user = "9876543210", string password = "Gold@2024")
         {
             Start();
+            if (Phone.Phone.FingerPrompt != null) Do("back");
             return Do("type Mobile/Email " + user, "type Password " + password, "tap Sign In");
         }
 

@@ -37,7 +37,7 @@ namespace Savings.Tests
             Do("tap New user?");
             var steps = new[]
             {
-                ("tap Sign Up", "Please Enter Name"),
+                ("wait 0", "Please Enter Name"),
                 ("type Name Ravi Kumar", "Please Enter Valid Mobile No."),
                 ("type Mobile 9988776655", "Please Enter Email ID"),
                 ("type Email ravi", "Please Enter Valid Email ID"),
