@@ -211,7 +211,7 @@ namespace Savings
             menuGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
             menuGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
             menuGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
-            menuGrid.Children.Add(MenuItemView("\uF3D1", "DashBoard_lbl", "PayDue"), 0, 0);
+            menuGrid.Children.Add(Opens(MenuItemView("\uF3D1", "DashBoard_lbl", "PayDue"), () => new Forms.PayDue()), 0, 0);
             menuGrid.Children.Add(MenuItemView("\uF067", "DashBoard_lbl", "JoinScheme"), 1, 0);
             menuGrid.Children.Add(MenuItemView("\uF0E4", "DashBoard_lbl", "Ledger"), 2, 0);
             menuGrid.Children.Add(MenuItemView("\uF217", "Dssh_lbl", "Add Existing"), 3, 0);
@@ -272,6 +272,15 @@ namespace Savings
                 default:
                     return 0;
             }
+        }
+
+        /// <summary>A tapped tile opens its page in the dashboard's navigation.</summary>
+        private View Opens(View tile, Func<Page> page)
+        {
+            var tap = new TapGestureRecognizer();
+            tap.Tapped += async (sender, e) => await Navigation.PushAsync(page());
+            tile.GestureRecognizers.Add(tap);
+            return tile;
         }
 
         private static StackLayout MenuItemView(string glyph, string glyphStyle, string caption)

@@ -32,6 +32,11 @@ namespace Android.Content
 
     public class ContentResolver { }
 
+    public class ActivityNotFoundException : Exception
+    {
+        public ActivityNotFoundException(string message) : base(message) { }
+    }
+
     public class Intent
     {
         public Intent(Context packageContext, Type type) { Component = type; }

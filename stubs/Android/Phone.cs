@@ -38,6 +38,8 @@ namespace PhoneStandIn
 
         Phone(string dataFolder)
         {
+            // The app blocks threads on its requests (.Result); a phone has threads to spare.
+            ThreadPool.SetMinThreads(32, 32);
             DataFolder = dataFolder ?? Environment.GetEnvironmentVariable("DEVICE_DATA")
                 ?? Path.Combine(Path.GetTempPath(), "phone-data");
             Directory.CreateDirectory(DataFolder);
@@ -148,8 +150,21 @@ namespace PhoneStandIn
             StartActivity(intent);
         }
 
+        /// <summary>
+        /// Starts the activity an intent names. An intent to view an address goes to the phone's
+        /// browser, dialer, messages or mail; the phone has no app for other schemes (upi: …).
+        /// </summary>
         public void StartActivity(Intent intent)
         {
+            if (intent.Component == null)
+            {
+                var address = intent.Data?.ToString() ?? "";
+                var scheme = address.Split(':')[0].ToLowerInvariant();
+                if (!new[] { "http", "https", "tel", "sms", "mailto" }.Contains(scheme))
+                    throw new ActivityNotFoundException("No Activity found to handle Intent { act=" + intent.Action + " dat=" + address + " }");
+                lock (Opened) Opened.Add(address);
+                return;
+            }
             Looper.Post(() =>
             {
                 var previous = CurrentActivity;

@@ -119,3 +119,21 @@ namespace Xamarin.Forms.Platform.Android
 {
     public abstract class PlatformEffect : PlatformEffect<global::Android.Views.ViewGroup, global::Android.Views.View> { }
 }
+
+namespace Android.Widget
+{
+    public enum ToastLength { Short = 0, Long = 1 }
+
+    /// <summary>A short message the phone shows at the bottom of the screen.</summary>
+    public class Toast : Java.Lang.Object
+    {
+        string text;
+
+        public static Toast MakeText(Content.Context context, string text, ToastLength duration) => new Toast { text = text };
+
+        public void Show()
+        {
+            lock (Phone.Current.Toasts) Phone.Current.Toasts.Add(text);
+        }
+    }
+}

@@ -88,7 +88,7 @@ namespace DeviceStandIn
                 web.SendNavigated(new WebNavigatedEventArgs(WebNavigationEvent.NewPage, web.Source, url, WebNavigationResult.Failure));
                 return;
             }
-            Task.Run(async () =>
+            Busy(async () =>
             {
                 var response = await http.GetAsync(local);
                 var body = await response.Content.ReadAsStringAsync();
@@ -106,7 +106,7 @@ namespace DeviceStandIn
             var local = Reach(action);
             state.Shows = "form posted to " + action;
             if (local == null) { state.Shows = "form to " + action + " (not reachable from this phone)"; return; }
-            Task.Run(async () =>
+            Busy(async () =>
             {
                 var response = await http.PostAsync(local, new FormUrlEncodedContent(fields));
                 var location = response.Headers.Location?.OriginalString;
@@ -118,6 +118,13 @@ namespace DeviceStandIn
                     if (Navigate(web, location)) Load(web, state, location);
                 });
             });
+        }
+
+        /// <summary>Loading a page is the phone's work until its answer is back on the UI thread.</summary>
+        void Busy(Func<Task> load)
+        {
+            System.Threading.Interlocked.Increment(ref phone.Looper.Ticks);
+            Task.Run(load).ContinueWith(_ => phone.Looper.Post(() => System.Threading.Interlocked.Decrement(ref phone.Looper.Ticks)));
         }
 
         static string Text(string html)

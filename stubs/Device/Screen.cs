@@ -95,7 +95,7 @@ namespace DeviceStandIn
                         names[element] = field.Name;
         }
 
-        void Page(Page page, bool reachable)
+        void Page(Page page, bool reachable, bool header = true)
         {
             switch (page)
             {
@@ -107,15 +107,23 @@ namespace DeviceStandIn
                     else Page(masterDetail.Detail, reachable);
                     return;
                 case TabbedPage tabbed:
+                    Heading(tabbed, reachable);
                     Line("tabs: " + string.Join(" ", tabbed.Children.Select(c => (c == tabbed.CurrentPage ? "*" : "") + "[" + c.Title + "]")));
                     foreach (var tab in tabbed.Children)
                         Add(new Item { Element = tab, Text = tab.Title, Names = { tab.Title } }, reachable);
-                    Page(tabbed.CurrentPage, reachable);
+                    Page(tabbed.CurrentPage, reachable, false);
                     return;
             }
+            if (header) Heading(page, reachable);
+            Names(page);
+            if (page is ContentPage content) Walk(content.Content, reachable);
+        }
+
+        /// <summary>The page's name, its title and toolbar when its navigation bar shows.</summary>
+        void Heading(Page page, bool reachable)
+        {
             var bar = !(page.Parent is NavigationPage) || NavigationPage.GetHasNavigationBar(page);
             Line("== " + page.GetType().Name + (bar && !string.IsNullOrWhiteSpace(page.Title) ? " \"" + page.Title.Trim() + "\"" : "") + " ==");
-            Names(page);
             if (bar && page.ToolbarItems.Count > 0)
             {
                 var tools = page.ToolbarItems.Select(t => new Item { Element = t, Text = string.IsNullOrEmpty(t.Text) ? "{" + t.IconImageSource + "}" : "{" + t.Text + "}" }).ToList();
@@ -129,7 +137,6 @@ namespace DeviceStandIn
                 }
                 Line("toolbar: " + string.Join(" ", tools.Select(t => t.Text)));
             }
-            if (page is ContentPage content) Walk(content.Content, reachable);
         }
 
         void Add(Item item, bool reachable)
@@ -205,7 +212,8 @@ namespace DeviceStandIn
                         var parts = new List<Item>();
                         if (cell is ViewCell viewCell) Walk(viewCell.View, reachable, parts);
                         else if (cell is TextCell textCell) parts.Add(new Item { Element = cell, Text = Clean(textCell.Text + " " + textCell.Detail), Names = { Clean(textCell.Text) } });
-                        var rowItem = new Item { Element = cell, List = list, Row = index, Cell = cell, Text = string.Join(" | ", parts.Select(p => p.Text)) };
+                        var shown = parts.Where(p => !System.Text.RegularExpressions.Regex.IsMatch(p.Text, @"^[():]$"));
+                        var rowItem = new Item { Element = cell, List = list, Row = index, Cell = cell, Text = string.Join(" | ", shown.Select(p => p.Text)) };
                         rowItem.Names.AddRange(parts.SelectMany(p => p.Names));
                         rowItem.Names.Add("row " + (index + 1));
                         Add(rowItem, reachable);

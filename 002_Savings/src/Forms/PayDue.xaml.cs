@@ -1,4 +1,3 @@
-using Models;
 using Newtonsoft.Json;
 using Plugin.Connectivity;
 using Savings.Models;
@@ -22,6 +21,7 @@ namespace Savings.Forms
         public PayDue()
         {
             InitializeComponent();
+            lstMain.ItemTemplate = new DataTemplate(new PendingDueCellTemplate().LoadDataTemplate);
             // Not awaited: the constructor returns before the profile arrives, so App.cmpProfile
             // may still hold its previous value when the page first appears.
             GetCompany();
@@ -216,6 +216,13 @@ namespace Savings.Forms
                 return;
             }
             var Item = lstMain.SelectedItem as LiveScheme;
+            // Checked first: an inactive scheme is also marked "Red". Item is null if the selection
+            // is cleared, and this line then throws outside any try.
+            if (Item.ACTIVE == "N")
+            {
+                await DisplayAlert(App.RootName, "Authorized Pending", "Ok");
+                return;
+            }
             try
             {
                 // Both counts are converted to integers here, while the list builder compares
@@ -235,12 +242,6 @@ namespace Savings.Forms
             catch
             {
 
-            }
-            // Item is null if the selection is cleared, and this line then throws outside any try.
-            if (Item.ACTIVE == "N")
-            {
-                await DisplayAlert(App.RootName, "Authorized Pending", "Ok");
-                return;
             }
             try
             {

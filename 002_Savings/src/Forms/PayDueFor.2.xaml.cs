@@ -4,6 +4,8 @@ namespace Savings.Forms {
     
     public partial class PayDueFor : global::Xamarin.Forms.ContentPage {
         private sealed partial class il {
+            internal PayDueFor root;
+
             internal object LoadDataTemplate() {
                 var orderCell = new ViewCell();
 

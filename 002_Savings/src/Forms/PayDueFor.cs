@@ -365,5 +365,212 @@ namespace Savings.Forms
 			Payment.UPI = this.Rbtnupi.IsChecked;
 		}
 
+			private void InitializeComponent()
+        {
+            var resources = Application.Current.Resources;
+
+            Appearing += ContentPage_Appearing;
+
+            var notificationItem = new ToolbarItem
+            {
+                Icon = "notification.png",
+                Priority = 1,
+                Order = ToolbarItemOrder.Primary
+            };
+            notificationItem.Clicked += ToolbarItem_Clicked;
+            ToolbarItems.Add(notificationItem);
+
+            var headerLabel = new Label
+            {
+                Text = "Pay Dues For",
+                FontSize = 15,
+                TextColor = (Color)resources["Color1"],
+                Style = (Style)resources["lblStyleSM"],
+                HorizontalOptions = LayoutOptions.Center
+            };
+
+            var headerFrame = new Frame
+            {
+                HorizontalOptions = LayoutOptions.FillAndExpand,
+                VerticalOptions = LayoutOptions.Center,
+                BackgroundColor = (Color)resources["Color2"],
+                CornerRadius = 0,
+                Padding = new Thickness(2),
+                Content = headerLabel
+            };
+
+            lblLoading = new ActivityIndicator
+            {
+                Color = (Color)resources["Color2"],
+                IsVisible = true,
+                IsRunning = true,
+                HorizontalOptions = LayoutOptions.Center,
+                VerticalOptions = LayoutOptions.Center
+            };
+
+            stkSchemes = new StackLayout
+            {
+                BackgroundColor = (Color)resources["Color6"],
+                IsVisible = false,
+                HorizontalOptions = LayoutOptions.FillAndExpand,
+                VerticalOptions = LayoutOptions.StartAndExpand,
+                Padding = new Thickness(100)
+            };
+            stkSchemes.Children.Add(new Label
+            {
+                Text = "\uF119",
+                FontSize = 20,
+                Style = (Style)resources["DashBoard_lbl"],
+                TextColor = (Color)resources["TxtColor1"],
+                HorizontalOptions = LayoutOptions.Center,
+                VerticalOptions = LayoutOptions.Center
+            });
+            stkSchemes.Children.Add(new Label
+            {
+                Text = "No Active Payment",
+                TextColor = (Color)resources["TxtColor1"],
+                Style = (Style)resources["lblStyleSM"],
+                HorizontalOptions = LayoutOptions.CenterAndExpand
+            });
+
+            lstMain = new ListView
+            {
+                HorizontalOptions = LayoutOptions.FillAndExpand,
+                VerticalOptions = LayoutOptions.FillAndExpand,
+                HasUnevenRows = true,
+                SeparatorVisibility = SeparatorVisibility.None,
+                BackgroundColor = (Color)resources["Color6"]
+            };
+            lstMain.ItemSelected += lstMain_ItemSelected;
+            lstMain.ItemTemplate = new DataTemplate(new il { root = this }.LoadDataTemplate);
+
+            var scrollView = new ScrollView
+            {
+                HorizontalOptions = LayoutOptions.FillAndExpand,
+                VerticalOptions = LayoutOptions.FillAndExpand,
+                Content = lstMain
+            };
+
+            Rbtnupi = new RadioButton
+            {
+                FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Button)),
+                GroupName = "PAYMENTTYPE",
+                Content = "UPI",
+                TextColor = Color.FromHex("#464646"),
+                HorizontalOptions = LayoutOptions.End,
+                BackgroundColor = Color.Transparent,
+                IsChecked = false
+            };
+            Rbtnupi.CheckedChanged += UPI_CheckedChanged;
+
+            Rbtnothers = new RadioButton
+            {
+                FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Button)),
+                GroupName = "PAYMENTTYPE",
+                Content = "Others",
+                TextColor = Color.FromHex("#464646"),
+                HorizontalOptions = LayoutOptions.End,
+                BackgroundColor = Color.Transparent,
+                IsChecked = false
+            };
+            Rbtnothers.CheckedChanged += Others_CheckedChanged;
+
+            var paymentTypeLayout = new StackLayout
+            {
+                Orientation = StackOrientation.Horizontal,
+                HorizontalOptions = LayoutOptions.CenterAndExpand
+            };
+            paymentTypeLayout.Children.Add(Rbtnupi);
+            paymentTypeLayout.Children.Add(new Label
+            {
+                Text = "UPI",
+                TextColor = (Color)resources["logocolor"],
+                FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label)),
+                HorizontalTextAlignment = TextAlignment.Start,
+                VerticalTextAlignment = TextAlignment.Center,
+                Margin = new Thickness(5, 0, 0, -10),
+                Style = (Style)resources["lblStyleMD"]
+            });
+            paymentTypeLayout.Children.Add(Rbtnothers);
+            paymentTypeLayout.Children.Add(new Label
+            {
+                Text = "Others",
+                TextColor = (Color)resources["logocolor"],
+                FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label)),
+                HorizontalTextAlignment = TextAlignment.Start,
+                VerticalTextAlignment = TextAlignment.Center,
+                Margin = new Thickness(5, 0, 0, -10),
+                Style = (Style)resources["lblStyleMD"]
+            });
+
+            lblselected = new Label { HorizontalOptions = LayoutOptions.CenterAndExpand };
+            var selectedLayout = new StackLayout { HorizontalOptions = LayoutOptions.FillAndExpand };
+            selectedLayout.Children.Add(new Label { Text = "Selected", HorizontalOptions = LayoutOptions.CenterAndExpand });
+            selectedLayout.Children.Add(lblselected);
+
+            lblAmt = new Label { HorizontalOptions = LayoutOptions.CenterAndExpand };
+            var amountLayout = new StackLayout { HorizontalOptions = LayoutOptions.CenterAndExpand };
+            amountLayout.Children.Add(new Label { Text = "Payable Amount", HorizontalOptions = LayoutOptions.CenterAndExpand });
+            amountLayout.Children.Add(lblAmt);
+
+            boolupi = new CheckBox
+            {
+                IsVisible = false,
+                HorizontalOptions = LayoutOptions.End
+            };
+            boolupi.CheckedChanged += boolupi_CheckedChanged;
+
+            btnpay = new Button
+            {
+                Text = "Pay",
+                CornerRadius = 5,
+                HorizontalOptions = LayoutOptions.EndAndExpand,
+                TextColor = Color.White,
+                BackgroundColor = (Color)resources["Color2"]
+            };
+            btnpay.Clicked += btnPay_Clicked;
+
+            var payRowLayout = new StackLayout
+            {
+                Orientation = StackOrientation.Horizontal,
+                HorizontalOptions = LayoutOptions.FillAndExpand,
+                VerticalOptions = LayoutOptions.FillAndExpand
+            };
+            payRowLayout.Children.Add(selectedLayout);
+            payRowLayout.Children.Add(amountLayout);
+            payRowLayout.Children.Add(boolupi);
+            payRowLayout.Children.Add(new Label
+            {
+                Text = "UPI",
+                IsVisible = false,
+                HorizontalTextAlignment = TextAlignment.Center,
+                VerticalTextAlignment = TextAlignment.Start,
+                HorizontalOptions = LayoutOptions.StartAndExpand,
+                VerticalOptions = LayoutOptions.CenterAndExpand,
+                TextColor = (Color)resources["Color2"]
+            });
+            payRowLayout.Children.Add(btnpay);
+
+            stkPay = new StackLayout
+            {
+                HorizontalOptions = LayoutOptions.FillAndExpand,
+                VerticalOptions = LayoutOptions.FillAndExpand
+            };
+            stkPay.Children.Add(paymentTypeLayout);
+            stkPay.Children.Add(payRowLayout);
+
+            var rootLayout = new StackLayout
+            {
+                HorizontalOptions = LayoutOptions.FillAndExpand,
+                VerticalOptions = LayoutOptions.FillAndExpand
+            };
+            rootLayout.Children.Add(headerFrame);
+            rootLayout.Children.Add(lblLoading);
+            rootLayout.Children.Add(stkSchemes);
+            rootLayout.Children.Add(scrollView);
+            rootLayout.Children.Add(stkPay);
+
+            Content = rootLayout;
+        }
 	}
 }

@@ -5,6 +5,10 @@ namespace Savings.Forms
 {
 	public partial class PaymentView : ContentPage
 	{
+		StackLayout stkTranview;
+		ActivityIndicator lblLoading;
+		ListView lstMain;
+
 		private void InitializeComponent()
 		{
 			Title = "TRANVIEW";
@@ -54,7 +58,7 @@ namespace Savings.Forms
 				HasUnevenRows = true,
 				SeparatorVisibility = SeparatorVisibility.None,
 				BackgroundColor = (Color)GetResource("Color6"),
-				ItemTemplate = new DataTemplate(LoadDataTemplate)
+				ItemTemplate = new DataTemplate(CreatePaymentCell)
 			};
 			root.Children.Add(lstMain);
 

@@ -3,7 +3,6 @@ using Xamarin.Forms.Xaml;
 
 namespace Savings.Forms
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class PaymentView : ContentPage
     {
         /// <summary>

@@ -4,7 +4,6 @@ namespace Savings.Forms
 {
 
 	
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class PayDue : TabbedPage
 	{
         private sealed class PendingDueCellTemplate

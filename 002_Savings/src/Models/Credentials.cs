@@ -8,7 +8,7 @@ namespace Savings.Models
     /// </summary>
     public static class Credentials
     {
-        static readonly string URL = Environment.GetEnvironmentVariable("PAYMENTS_API_URL") ?? "https://api.payments.example/";
+        static string URL => Environment.GetEnvironmentVariable("PAYMENTS_API_URL") ?? "https://api.payments.example/";
 
         public static string GetAppId() => App.APPID;
         public static string GetSecret() => App.SECRETKEY;

@@ -103,7 +103,7 @@ namespace Savings.ViewModels
             {
                 email = "testc@gmail.com";
             }
-            _Obj.order_id = _orderId;
+            _Obj.order_id = this.orderId;
             _Obj.order_amount = _OrderAmount;
             _Obj.order_currency = "INR";
             _Obj.customer_details.customer_id = _customerid.TrimStart().TrimEnd().Trim();
