@@ -212,7 +212,7 @@ namespace Savings
             menuGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
             menuGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
             menuGrid.Children.Add(Opens(MenuItemView("\uF3D1", "DashBoard_lbl", "PayDue"), () => new Forms.PayDue()), 0, 0);
-            menuGrid.Children.Add(MenuItemView("\uF067", "DashBoard_lbl", "JoinScheme"), 1, 0);
+            menuGrid.Children.Add(Opens(MenuItemView("\uF067", "DashBoard_lbl", "JoinScheme"), () => new Forms.JoinScheme()), 1, 0);
             menuGrid.Children.Add(MenuItemView("\uF0E4", "DashBoard_lbl", "Ledger"), 2, 0);
             menuGrid.Children.Add(MenuItemView("\uF217", "Dssh_lbl", "Add Existing"), 3, 0);
             cardStack.Children.Add(menuGrid);
