@@ -213,7 +213,7 @@ namespace Savings
             menuGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
             menuGrid.Children.Add(Opens(MenuItemView("\uF3D1", "DashBoard_lbl", "PayDue"), () => new Forms.PayDue()), 0, 0);
             menuGrid.Children.Add(Opens(MenuItemView("\uF067", "DashBoard_lbl", "JoinScheme"), () => new Forms.JoinScheme()), 1, 0);
-            menuGrid.Children.Add(MenuItemView("\uF0E4", "DashBoard_lbl", "Ledger"), 2, 0);
+            menuGrid.Children.Add(Opens(MenuItemView("\uF0E4", "DashBoard_lbl", "Ledger"), () => new Forms.PaymentHistory()), 2, 0);
             menuGrid.Children.Add(MenuItemView("\uF217", "Dssh_lbl", "Add Existing"), 3, 0);
             cardStack.Children.Add(menuGrid);
 
@@ -234,7 +234,7 @@ namespace Savings
                 VerticalOptions = LayoutOptions.CenterAndExpand,
                 Direction = FlexDirection.Row
             };
-            optionsLayout.Children.Add(OptionFrame("\uF2EB", "Terms And Conditions"));
+            optionsLayout.Children.Add(Opens(OptionFrame("\uF2EB", "Terms And Conditions"), () => new Forms.Terms()));
             optionsLayout.Children.Add(OptionFrame("\uF3ED", "Privacy Policy"));
             optionsLayout.Children.Add(OptionFrame("\uF2B5", "About Us"));
             optionsScroll.Content = optionsLayout;

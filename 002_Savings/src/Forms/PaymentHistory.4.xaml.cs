@@ -5,7 +5,6 @@ using Rg.Plugins.Popup.Services;
 
 namespace Savings.Forms
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class PaymentHistory : ContentPage
     {
         /// <summary>

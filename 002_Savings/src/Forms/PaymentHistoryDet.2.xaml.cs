@@ -24,29 +24,5 @@ namespace Savings.Forms
             // runs, so it must precede any use of them.
             InitializeComponent();
         }
-        /// <summary>
-        /// One installment row. Amounts, rates and weights are held as text, so they are shown as
-        /// given and never parsed here.
-        /// </summary>
-        public class LedgerDet
-        {
-            public string INSTALLMENT { get; set; }
-
-            public string RECEIPTNO { get; set; }
-            public string RDATE { get; set; }
-            public string RATE { get; set; }
-            public string AMOUNT { get; set; }
-            public string WEIGHT { get; set; }
-
-
-            /// <summary>
-            /// The only non-text field; it stays false unless set.
-            /// </summary>
-            public bool DISPLAYWEIGHT { get; set; }
-            public string TOTAMOUNT { get; set; }
-            public string TOTWEIGHT { get; set; }
-            public string MODEPAY { get; set; }
-
-        }
     }
 }

@@ -1,11 +1,7 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Maps;
 using Newtonsoft.Json;
-using Savings.ModelsLayer;
-using Savings.ViewModelsLayer;
 using Rg.Plugins.Popup.Services;
-using Savings.PreviewForms;
-using Savings.ViewModelsLayer.Helpers;
 using Xamarin.Essentials;
 using Rg.Plugins.Popup.Extensions;
 
@@ -15,6 +11,9 @@ namespace Savings.Forms
     {
         private sealed partial class HistoryItemTemplate
         {
+            internal object[] parentValues;
+            internal PaymentHistoryDet root;
+
             /// <summary>
             /// Builds the row cell for the payment history list: instalment number on the left,
             /// receipt details in three aligned columns, then the payment mode tag and the

@@ -14,6 +14,31 @@ namespace Savings.Forms
     {
         Models.Methods G_Obj = new Models.Methods();
         /// <summary>
+        /// One installment row. Amounts, rates and weights are held as text, so they are shown as
+        /// given and never parsed here.
+        /// </summary>
+        public class LedgerDet
+        {
+            public string INSTALLMENT { get; set; }
+
+            public string RECEIPTNO { get; set; }
+            public string RDATE { get; set; }
+            public string RATE { get; set; }
+            public string AMOUNT { get; set; }
+            public string WEIGHT { get; set; }
+
+
+            /// <summary>
+            /// The only non-text field; it stays false unless set.
+            /// </summary>
+            public bool DISPLAYWEIGHT { get; set; }
+            public string TOTAMOUNT { get; set; }
+            public string TOTWEIGHT { get; set; }
+            public string MODEPAY { get; set; }
+
+        }
+
+        /// <summary>
         /// Stays true when the parameterless constructor is used.
         /// </summary>
         bool DISPLAYWEIGHT = true;

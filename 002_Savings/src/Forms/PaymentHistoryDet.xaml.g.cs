@@ -262,7 +262,7 @@ namespace Savings.Forms {
             lstMain.VerticalOptions = LayoutOptions.FillAndExpand;
             lstMain.HasUnevenRows = true;
             lstMain.SeparatorVisibility = SeparatorVisibility.None;
-            var templateLoader = new jb();
+            var templateLoader = new HistoryItemTemplate();
             templateLoader.parentValues = new object[] { itemTemplate, lstMain, listLayout, mainLayout, rootGrid, this };
             templateLoader.root = this;
             ((IDataTemplate)itemTemplate).LoadTemplate = templateLoader.LoadDataTemplate;
@@ -278,6 +278,10 @@ namespace Savings.Forms {
             rootGrid.Children.Add(lblLoading);
 
             Content = rootGrid;
+        }
+
+        private void __InitComponentRuntime() {
+            global::Xamarin.Forms.Xaml.Extensions.LoadFromXaml(this, typeof(PaymentHistoryDet));
         }
 
         private object FindStaticResource(string key) {
