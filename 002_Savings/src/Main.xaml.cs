@@ -8,6 +8,7 @@ namespace Savings
     {
         public Main()
         {
+            InitializeComponent();
         }
     }
 }

@@ -9,6 +9,7 @@ namespace Savings.Droid
 		/// </summary>
 		public BroadcastReceiver ()
 		{
+			InitializeComponent();
 		}
 	}
 }

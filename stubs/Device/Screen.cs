@@ -162,8 +162,8 @@ namespace DeviceStandIn
                     var caption = Clean(button.Text);
                     item = new Item { Element = button, Text = "(" + caption + ")", Names = { caption } };
                     break;
-                case Image image when Tappable(image) != null:
-                    var file = (image.Source as FileImageSource)?.File ?? image.Source?.ToString() ?? "";
+                case Image image when Tappable(image) != null || row != null:
+                    var file = (image.Source as FileImageSource)?.File ?? (image.Source as UriImageSource)?.Uri?.ToString() ?? "";
                     item = new Item { Element = image, Text = "(image " + file + ")", Names = { file, System.IO.Path.GetFileNameWithoutExtension(file) } };
                     break;
                 case ImageButton imageButton:

@@ -5,6 +5,8 @@ using Android.Widget;
 using System;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: Xamarin.Forms.ResolutionGroupName("Xamarin")]
+[assembly: Xamarin.Forms.ExportEffect(typeof(Savings.Droid.Effects.ShowHidePassEffect), "ShowHidePassEffect")]
 namespace Savings.Droid.Effects
 {
     public class ShowHidePassEffect : PlatformEffect
