@@ -13,7 +13,6 @@ namespace Android.OS
         public string GetString(string key) => values.TryGetValue(key, out var v) ? v : null;
         public bool ContainsKey(string key) => values.ContainsKey(key);
         public ICollection<string> Keys => values.Keys;
-        public bool IsEmpty => values.Count == 0;
     }
 }
 
@@ -53,9 +52,6 @@ namespace Android.Content
             (Extras ?? (Extras = new OS.Bundle())).PutString(name, value);
             return this;
         }
-
-        public bool HasExtra(string name) => Extras?.ContainsKey(name) ?? false;
-        public string GetStringExtra(string name) => Extras?.GetString(name);
     }
 }
 
@@ -99,12 +95,10 @@ namespace Android.App
     public sealed class ActivityAttribute : Attribute
     {
         public string Label { get; set; }
-        public string Icon { get; set; }
         public string Theme { get; set; }
         public bool MainLauncher { get; set; }
         public bool NoHistory { get; set; }
         public Content.PM.ConfigChanges ConfigurationChanges { get; set; }
-        public Content.PM.LaunchMode LaunchMode { get; set; }
     }
 
     /// <summary>The application's context, as the phone gives it.</summary>
@@ -149,5 +143,4 @@ namespace Android.Content.PM
 {
     [Flags]
     public enum ConfigChanges { ScreenSize = 1024, Orientation = 128, UiMode = 512, ScreenLayout = 256, SmallestScreenSize = 2048 }
-    public enum LaunchMode { Multiple = 0, SingleTop = 1, SingleTask = 2, SingleInstance = 3 }
 }

@@ -21,8 +21,6 @@ namespace Xamarin.Forms
 {
     public static class Forms
     {
-        public static bool IsInitialized { get; private set; }
-
         public static void Init(global::Android.Content.Context activity, global::Android.OS.Bundle bundle)
         {
             var phone = Phone.Current;
@@ -42,7 +40,6 @@ namespace Xamarin.Forms
             DependencyService.Register<ISystemResourcesProvider, Platform.Android.PhoneSystemResources>();
             Registrar.RegisterAll(new Type[0]);
             Platform.Android.PhonePlatform.Start(phone);
-            IsInitialized = true;
         }
     }
 }
@@ -171,7 +168,6 @@ namespace Xamarin.Forms.Platform.Android
     /// <summary>An alert or action sheet the app asked the phone to show.</summary>
     public class PhoneDialog
     {
-        public Page Sender;
         public AlertArguments Alert;
         public ActionSheetArguments Sheet;
 
@@ -224,8 +220,6 @@ namespace Xamarin.Forms.Platform.Android
         /// <summary>Runs for each element on screen after every pass (a native view's renderer).</summary>
         public static event Action<Element> Renderer;
 
-        public static IReadOnlyList<Page> Shown => shown;
-
         public static void Start(Phone phone)
         {
             phone.Looper.AfterWork -= Render;
@@ -235,9 +229,9 @@ namespace Xamarin.Forms.Platform.Android
             MessagingCenter.Unsubscribe<Page, AlertArguments>(sink, Page.AlertSignalName);
             MessagingCenter.Unsubscribe<Page, ActionSheetArguments>(sink, Page.ActionSheetSignalName);
             MessagingCenter.Subscribe<Page, AlertArguments>(sink, Page.AlertSignalName,
-                (page, args) => Open(new PhoneDialog { Sender = page, Alert = args }, args.Result.Task));
+                (page, args) => Open(new PhoneDialog { Alert = args }, args.Result.Task));
             MessagingCenter.Subscribe<Page, ActionSheetArguments>(sink, Page.ActionSheetSignalName,
-                (page, args) => Open(new PhoneDialog { Sender = page, Sheet = args }, args.Result.Task));
+                (page, args) => Open(new PhoneDialog { Sheet = args }, args.Result.Task));
         }
 
         static void Open(PhoneDialog dialog, Task answered)
@@ -295,7 +289,6 @@ namespace Xamarin.Forms.Platform.Android
             switch (page)
             {
                 case NavigationPage navigation: Collect(navigation.CurrentPage, into); break;
-                case MasterDetailPage masterDetail: Collect(masterDetail.Master, into); Collect(masterDetail.Detail, into); break;
                 case FlyoutPage flyout: Collect(flyout.Flyout, into); Collect(flyout.Detail, into); break;
                 case TabbedPage tabbed: Collect(tabbed.CurrentPage, into); break;
             }
@@ -307,7 +300,6 @@ namespace Xamarin.Forms.Platform.Android
             switch (page)
             {
                 case NavigationPage navigation: foreach (var p in navigation.Navigation.NavigationStack) Attached(p, into); break;
-                case MasterDetailPage masterDetail: Attached(masterDetail.Master, into); Attached(masterDetail.Detail, into); break;
                 case FlyoutPage flyout: Attached(flyout.Flyout, into); Attached(flyout.Detail, into); break;
                 case TabbedPage tabbed: foreach (var p in tabbed.Children) Attached(p, into); break;
             }

@@ -16,7 +16,6 @@ namespace Android.Content.PM
         public string VersionName { get; set; }
         [Obsolete("deprecated")]
         public int VersionCode { get; set; }
-        public long LongVersionCode { get; set; }
     }
 
     public class PackageManager
@@ -39,8 +38,7 @@ namespace Android.Content.PM
             {
                 PackageName = PackageName,
                 VersionName = (string)manifest.Attribute(android + "versionName"),
-                VersionCode = code,
-                LongVersionCode = code
+                VersionCode = code
             };
 #pragma warning restore CS0618
         }

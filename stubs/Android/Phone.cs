@@ -128,7 +128,6 @@ namespace PhoneStandIn
 
         // ---- the installed app and its activities ----
         readonly List<Activity> activities = new List<Activity>();
-        public Assembly AppAssembly { get; private set; }
         public XDocument Manifest { get; private set; }
         public Activity CurrentActivity { get { lock (activities) return activities.LastOrDefault(); } }
 
@@ -138,7 +137,6 @@ namespace PhoneStandIn
         /// </summary>
         public void Launch(Assembly app, Type notificationTarget = null, Bundle notificationExtras = null)
         {
-            AppAssembly = app;
             using (var manifest = app.GetManifestResourceNames().Where(n => n.EndsWith("AndroidManifest.xml"))
                        .Select(app.GetManifestResourceStream).FirstOrDefault())
                 Manifest = manifest == null ? null : XDocument.Load(manifest);

@@ -50,7 +50,6 @@ namespace Android.Views
     {
         public MotionEventActions Action { get; set; }
         public float RawX { get; set; }
-        public float RawY { get; set; }
     }
 }
 
@@ -58,7 +57,5 @@ namespace Android.Widget
 {
     public class ImageView : Views.View { }
     public class TextView : Views.View { }
-    public class LinearLayout : Views.ViewGroup { }
     public class RelativeLayout : Views.ViewGroup { }
-    public class FrameLayout : Views.ViewGroup { }
 }

@@ -102,8 +102,8 @@ namespace DeviceStandIn
                 case NavigationPage navigation:
                     Page(navigation.CurrentPage, reachable);
                     return;
-                case MasterDetailPage masterDetail:
-                    if (masterDetail.IsPresented) { Line("-- menu --"); Page(masterDetail.Master, reachable); }
+                case FlyoutPage masterDetail:
+                    if (masterDetail.IsPresented) { Line("-- menu --"); Page(masterDetail.Flyout, reachable); }
                     else Page(masterDetail.Detail, reachable);
                     return;
                 case TabbedPage tabbed:

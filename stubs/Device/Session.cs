@@ -180,7 +180,7 @@ namespace DeviceStandIn
         /// <summary>Opens or closes the menu of the page on screen.</summary>
         public void Menu() => Ui(() =>
         {
-            var menu = Chain(PhonePlatform.Root).OfType<MasterDetailPage>().LastOrDefault();
+            var menu = Chain(PhonePlatform.Root).OfType<FlyoutPage>().LastOrDefault();
             if (menu == null) throw new DeviceException("this page has no menu");
             menu.IsPresented = !menu.IsPresented;
         });
@@ -239,7 +239,7 @@ namespace DeviceStandIn
             for (var p = page; p != null;)
             {
                 yield return p;
-                p = p is NavigationPage n ? n.CurrentPage : p is MasterDetailPage m ? m.Detail : p is TabbedPage t ? t.CurrentPage : null;
+                p = p is NavigationPage n ? n.CurrentPage : p is FlyoutPage m ? m.Detail : p is TabbedPage t ? t.CurrentPage : null;
             }
         }
 
