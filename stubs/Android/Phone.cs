@@ -265,6 +265,14 @@ namespace PhoneStandIn
         /// <summary>Running animations and timers that are about to fire count as work.</summary>
         public int Ticks;
 
+        /// <summary>Counts asynchronous work of the phone's own (a popup's animations, a page loading) as busy until it ends.</summary>
+        public async Task Working(Func<Task> work)
+        {
+            Interlocked.Increment(ref Ticks);
+            try { await work(); }
+            finally { Interlocked.Decrement(ref Ticks); }
+        }
+
         void Loop()
         {
             SetSynchronizationContext(this);

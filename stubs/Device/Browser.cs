@@ -88,7 +88,7 @@ namespace DeviceStandIn
                 web.SendNavigated(new WebNavigatedEventArgs(WebNavigationEvent.NewPage, web.Source, url, WebNavigationResult.Failure));
                 return;
             }
-            Busy(async () =>
+            _ = phone.Looper.Working(() => Task.Run(async () =>
             {
                 var response = await http.GetAsync(local);
                 var body = await response.Content.ReadAsStringAsync();
@@ -98,7 +98,7 @@ namespace DeviceStandIn
                     web.SendNavigated(new WebNavigatedEventArgs(WebNavigationEvent.NewPage, web.Source, url,
                         response.IsSuccessStatusCode ? WebNavigationResult.Success : WebNavigationResult.Failure));
                 });
-            });
+            }));
         }
 
         void Post(WebView web, State state, string action, List<KeyValuePair<string, string>> fields)
@@ -106,7 +106,7 @@ namespace DeviceStandIn
             var local = Reach(action);
             state.Shows = "form posted to " + action;
             if (local == null) { state.Shows = "form to " + action + " (not reachable from this phone)"; return; }
-            Busy(async () =>
+            _ = phone.Looper.Working(() => Task.Run(async () =>
             {
                 var response = await http.PostAsync(local, new FormUrlEncodedContent(fields));
                 var location = response.Headers.Location?.OriginalString;
@@ -117,14 +117,7 @@ namespace DeviceStandIn
                     state.Shows = location;
                     if (Navigate(web, location)) Load(web, state, location);
                 });
-            });
-        }
-
-        /// <summary>Loading a page is the phone's work until its answer is back on the UI thread.</summary>
-        void Busy(Func<Task> load)
-        {
-            System.Threading.Interlocked.Increment(ref phone.Looper.Ticks);
-            Task.Run(load).ContinueWith(_ => phone.Looper.Post(() => System.Threading.Interlocked.Decrement(ref phone.Looper.Ticks)));
+            }));
         }
 
         static string Text(string html)

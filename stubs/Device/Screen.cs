@@ -231,7 +231,6 @@ namespace DeviceStandIn
             }
             if (item != null)
             {
-                item.Names.RemoveAll(string.IsNullOrEmpty);
                 if (row != null) { if (names.TryGetValue(element, out var n)) item.Names.Add(n); row.Add(item); }
                 else { Add(item, reachable); Line(indent + item.Text); }
                 if (!(element is Layout) && !(element is ContentView)) return;

@@ -166,16 +166,10 @@ namespace Rg.Plugins.Popup.Services
             }
         }
 
-        static Task OnUiThread(Func<Task> work) => Device.IsInvokeRequired ? Device.InvokeOnMainThreadAsync(() => Busy(work)) : Busy(work);
-
         /// <summary>A popup coming or going, animations and hooks included, is work on the UI thread.</summary>
-        static async Task Busy(Func<Task> work)
-        {
-            var looper = PhoneStandIn.Phone.Current.Looper;
-            System.Threading.Interlocked.Increment(ref looper.Ticks);
-            try { await work(); }
-            finally { System.Threading.Interlocked.Decrement(ref looper.Ticks); }
-        }
+        static Task OnUiThread(Func<Task> work) => Device.IsInvokeRequired
+            ? Device.InvokeOnMainThreadAsync(() => Phone.Current.Looper.Working(work))
+            : Phone.Current.Looper.Working(work);
     }
 }
 
