@@ -646,7 +646,10 @@ namespace Savings
             Content.IsEnabled = false;
             if (!CrossConnectivity.Current.IsConnected)
             {
+                lblLoading.IsVisible = false;
+                lblLoading.IsRunning = false;
                 await DisplayAlert(App.RootName, "Unstable Internet connection", "OK");
+                Content.IsEnabled = true;
                 return;
             }
             if (App.LOCKWEBSITE == "Y")
@@ -741,6 +744,7 @@ namespace Savings
          
             if (Result == "\"1\"")
             {
+                int tries = 0;
                 do
                 {
                     G_Obj.response = await G_Obj.client.GetAsync(G_Obj.URL + "UserMaster/Mobileno?Uname=" + Uri.EscapeDataString(txtUserName.Text) + "&Pwd=" + Uri.EscapeDataString(txtPwd.Text));
@@ -751,8 +755,16 @@ namespace Savings
                         App.Mobile =response.Replace('"', ' ').Trim();
                         break;
                     }
-
-                } while (App.Mobile.Contains("@"));
+                    await Task.Delay(1000);
+                } while (App.Mobile.Contains("@") && ++tries < 3);
+                if (App.Mobile.Contains("@"))
+                {
+                    lblLoading.IsVisible = false;
+                    lblLoading.IsRunning = false;
+                    await DisplayAlert("Error", "Something Went Wrong." + Environment.NewLine + " Please Try Again Later", "OK");
+                    Content.IsEnabled = true;
+                    return;
+                }
               
                 
                 G_Obj.response = await G_Obj.client.PostAsync( G_Obj.URL + "UserMaster/LoginEntry" + "?Mobile=" + txtUserName.Text + "&Datetime=" + DateTime.Now.ToString(), new StringContent("", Encoding.UTF8, "application/json"));

@@ -12,6 +12,7 @@ namespace Savings
     public partial class MobilePopupPage : PopupPage
     {
         private string OTP { get; set; }
+        private string OtpMobile { get; set; }
         Models.Methods G_Obj = new Models.Methods();
         public MobilePopupPage()
         {
@@ -164,6 +165,7 @@ namespace Savings
                     lblLoading.IsRunning = false;
                     var Response = G_Obj.response.Content.ReadAsStringAsync().Result;
                     OTP = Convert.ToString(Response);
+                    OtpMobile = txtMobile.Text.ToString();
                     return;
 
                 }
@@ -188,7 +190,7 @@ namespace Savings
             else if (OTP != null && OTP.Length >= 2 && txtOTP.Text == OTP.Substring(1, OTP.Length - 2))
             {
                 var updateurl = "UserMaster/UpdateMobileNo";
-                var URLData = updateurl + "?Email=" + Uri.EscapeDataString(App.Email.ToString()) + "&Mobile=" + txtMobile.Text.ToString();
+                var URLData = updateurl + "?Email=" + Uri.EscapeDataString(App.Email.ToString()) + "&Mobile=" + Uri.EscapeDataString(OtpMobile);
                 try
                 {
                     G_Obj.response = await G_Obj.client.PutAsync(G_Obj.URL + URLData, new StringContent("", System.Text.Encoding.UTF8, "application/json"));
@@ -196,7 +198,7 @@ namespace Savings
                     if (G_Obj.response.IsSuccessStatusCode)
                     {
                         App.MobileNoUpdated = true;
-                        App.Mobile = txtMobile.Text.ToString();
+                        App.Mobile = OtpMobile;
                         CloseAllPopup();
 
                     }

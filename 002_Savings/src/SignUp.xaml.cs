@@ -169,12 +169,22 @@ namespace Savings
                         OTP = Convert.ToString(jsonStr);
                         await DisplayAlert(App.RootName, "OTP has been sent ,Please Verify", "Ok");
                     }
+                    else
+                    {
+                        lblLoading.IsVisible = false;
+                        lblLoading.IsRunning = false;
+                        await DisplayAlert(App.RootName, "Please Check Connection", "OK");
+                        Content.IsEnabled = true;
+                        return;
+                    }
                 }
                 catch (Exception ex)
                 {
                     lblLoading.IsVisible = false;
                     lblLoading.IsRunning = false;
                     await DisplayAlert("Error", "Something Went Wrong." + Environment.NewLine + " Please Try Again Later", "OK");
+                    Content.IsEnabled = true;
+                    return;
                 }
 
                 slSignUp.IsVisible = false;
@@ -313,7 +323,7 @@ namespace Savings
             }
             catch (Exception ex)
             {
-
+                await DisplayAlert("Error", "Something Went Wrong." + Environment.NewLine + " Please Try Again Later", "OK");
             }
             lblLoading.IsVisible = false;
             lblLoading.IsRunning = false;

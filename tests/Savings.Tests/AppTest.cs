@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using DeviceStandIn;
 using PaymentGateway;
@@ -17,6 +18,7 @@ namespace Savings.Tests
         protected readonly PaymentGatewayServer Gateway = PaymentGatewayServer.Start("http://127.0.0.1:0");
         protected readonly string DataFolder = Path.Combine(Path.GetTempPath(), "phone-" + Guid.NewGuid().ToString("N"));
         protected Session Phone;
+        readonly List<FlakyLink> links = new List<FlakyLink>();
 
         protected AppTest()
         {
@@ -49,6 +51,15 @@ namespace Savings.Tests
             return Phone.Screen();
         }
 
+        /// <summary>Puts a bad link between the server and the pages opened from now on.</summary>
+        protected FlakyLink Break(params string[] failing)
+        {
+            var link = new FlakyLink(Server.Url, failing);
+            links.Add(link);
+            Environment.SetEnvironmentVariable("SAVINGS_API_URL", link.Url);
+            return link;
+        }
+
         protected string SignIn(string user = "9876543210", string password = "Gold@2024")
         {
             Start();
@@ -59,6 +70,7 @@ namespace Savings.Tests
         public void Dispose()
         {
             Phone?.Quit();
+            links.ForEach(l => l.Dispose());
             Server.Dispose();
             Gateway.Dispose();
         }

@@ -23,7 +23,7 @@ namespace Savings.Tests
             Assert.Contains("User Mobile No. Not Exist", Do("answer OK", "type Mobile/Email 9000000000", "type Password x", "tap Sign In"));
             Assert.Contains("UserName Or PassWord  Incorrect", Do("answer Ok", "type Mobile/Email 9876543210", "type Password wrong", "tap Sign In"));
             Assert.Contains("Unstable Internet connection", Do("answer OK", "network off", "tap Sign In"));
-            Assert.Contains("== Login ==", Do("answer OK"));
+            Assert.Contains("== detail ==", Do("answer OK", "network on", "type Password Gold@2024", "tap Sign In"));
         }
 
         [Fact]
@@ -46,9 +46,20 @@ namespace Savings.Tests
             string otp;
             lock (Server.Data) otp = Server.Data.Otps["9000011111"];
 
-            Assert.Contains("== detail ==", Do("type OTP " + otp, "tap Verify OTP"));
+            // The mobile the OTP went to is the one kept, though the field is edited afterwards.
+            Assert.Contains("== detail ==", Do("type txtMobile 9000022222", "type OTP " + otp, "tap Verify OTP"));
             lock (Server.Data) Assert.Equal("9000011111", Server.Data.FindMember("arun.kumar@example.com").MOBILENO);
             Assert.Equal("9000011111", App.Mobile);
+        }
+
+        [Fact]
+        public void AnEmailSignInWhoseMobileCannotBeFetchedStopsWithAnError()
+        {
+            var link = Break("UserMaster/Mobileno");
+            SignIn("arun.kumar@example.com", "Silver@2024");
+            Assert.Contains("Something Went Wrong.", Do("wait 3500"));
+            Assert.Equal(3, link.Asked("UserMaster/Mobileno"));
+            Assert.Contains("== Login ==", Do("answer OK"));
         }
 
         [Fact]

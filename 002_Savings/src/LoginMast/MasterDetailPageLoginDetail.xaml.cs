@@ -77,79 +77,87 @@ namespace Savings.LoginMast
         }
         private async System.Threading.Tasks.Task<bool> VersionCheckAsync()
         {
-            AppVer = Assembly.GetExecutingAssembly().GetName().Version.ToString();
-            string OldVer = "";
-            G_Obj.response = await G_Obj.client.GetAsync(G_Obj.URL + "Company/APPVERSION");
-            string Val = "";
-            if (G_Obj.response.IsSuccessStatusCode)
+            try
             {
-                Val = Convert.ToString(G_Obj.response.Content.ReadAsStringAsync().Result);
-                Val = Val.Replace(@"/""", "");
-                Val = Val.Replace('"', ' ');
-                OldVer = Val.Trim();
-            }
-            MsgPopup Obj = new MsgPopup(App.RootName, "Update new version from Google Play store.", App.ImagePlayUrl);
-            string[] Vers = OldVer.Split('.');
-            string[] Vers1 = AppVer.ToString().Split('.');
-            if (Vers.Length == 4 && Vers1.Length == 4)
-            {
-                if (Convert.ToDouble(Vers[0].ToString()) > Convert.ToDouble(Vers1[0].ToString()))
+                AppVer = Assembly.GetExecutingAssembly().GetName().Version.ToString();
+                string OldVer = "";
+                G_Obj.response = await G_Obj.client.GetAsync(G_Obj.URL + "Company/APPVERSION");
+                string Val = "";
+                if (G_Obj.response.IsSuccessStatusCode)
                 {
-                    await PopupNavigation.Instance.PushAsync(Obj, true);
-                    Obj.Disappearing += PopUpDisappear;
-                    return false;
+                    Val = Convert.ToString(G_Obj.response.Content.ReadAsStringAsync().Result);
+                    Val = Val.Replace(@"/""", "");
+                    Val = Val.Replace('"', ' ');
+                    OldVer = Val.Trim();
                 }
-                else if (Convert.ToDouble(Vers[0].ToString()) < Convert.ToDouble(Vers1[0].ToString()))
+                MsgPopup Obj = new MsgPopup(App.RootName, "Update new version from Google Play store.", App.ImagePlayUrl);
+                string[] Vers = OldVer.Split('.');
+                string[] Vers1 = AppVer.ToString().Split('.');
+                if (Vers.Length == 4 && Vers1.Length == 4)
                 {
-                    return true;
-                }
-                else
-                {
-                    if (Convert.ToDouble(Vers[1].ToString()) > Convert.ToDouble(Vers1[1].ToString()))
+                    if (Convert.ToDouble(Vers[0].ToString()) > Convert.ToDouble(Vers1[0].ToString()))
                     {
                         await PopupNavigation.Instance.PushAsync(Obj, true);
                         Obj.Disappearing += PopUpDisappear;
                         return false;
                     }
-                    else if (Convert.ToDouble(Vers[1].ToString()) < Convert.ToDouble(Vers1[1].ToString()))
+                    else if (Convert.ToDouble(Vers[0].ToString()) < Convert.ToDouble(Vers1[0].ToString()))
                     {
                         return true;
                     }
                     else
                     {
-                        if (Convert.ToDouble(Vers[2].ToString()) > Convert.ToDouble(Vers1[2].ToString()))
+                        if (Convert.ToDouble(Vers[1].ToString()) > Convert.ToDouble(Vers1[1].ToString()))
                         {
                             await PopupNavigation.Instance.PushAsync(Obj, true);
                             Obj.Disappearing += PopUpDisappear;
                             return false;
                         }
-                        else if (Convert.ToDouble(Vers[2].ToString()) < Convert.ToDouble(Vers1[2].ToString()))
+                        else if (Convert.ToDouble(Vers[1].ToString()) < Convert.ToDouble(Vers1[1].ToString()))
                         {
                             return true;
                         }
                         else
                         {
-                            if (Convert.ToDouble(Vers[3].ToString()) > Convert.ToDouble(Vers1[3].ToString()))
+                            if (Convert.ToDouble(Vers[2].ToString()) > Convert.ToDouble(Vers1[2].ToString()))
                             {
                                 await PopupNavigation.Instance.PushAsync(Obj, true);
                                 Obj.Disappearing += PopUpDisappear;
                                 return false;
                             }
-                            else if (Convert.ToDouble(Vers[3].ToString()) < Convert.ToDouble(Vers1[3].ToString()))
+                            else if (Convert.ToDouble(Vers[2].ToString()) < Convert.ToDouble(Vers1[2].ToString()))
                             {
                                 return true;
                             }
                             else
                             {
-                                return true;
+                                if (Convert.ToDouble(Vers[3].ToString()) > Convert.ToDouble(Vers1[3].ToString()))
+                                {
+                                    await PopupNavigation.Instance.PushAsync(Obj, true);
+                                    Obj.Disappearing += PopUpDisappear;
+                                    return false;
+                                }
+                                else if (Convert.ToDouble(Vers[3].ToString()) < Convert.ToDouble(Vers1[3].ToString()))
+                                {
+                                    return true;
+                                }
+                                else
+                                {
+                                    return true;
+                                }
                             }
                         }
                     }
                 }
+                else
+                {
+                    return true;
+                }
             }
-            else
+            catch (System.Exception err)
             {
-                return true;
+                await DisplayAlert("Error", "Something Went Wrong." + System.Environment.NewLine + " Please Try Again Later", "OK");
+                return false;
             }
         }
         private async void ContentPage_AppearingAsync(object sender, EventArgs e)
@@ -255,7 +263,7 @@ namespace Savings.LoginMast
 
             try
             {
-                G_Obj.response = await G_Obj.client.GetAsync(G_Obj.URL + "UserMaster/Login?Uname=" + txtUserName.Text + "&Pwd=" + txtPwd.Text);
+                G_Obj.response = await G_Obj.client.GetAsync(G_Obj.URL + "UserMaster/Login?Uname=" + Uri.EscapeDataString(txtUserName.Text) + "&Pwd=" + Uri.EscapeDataString(txtPwd.Text));
                 if (G_Obj.response.IsSuccessStatusCode)
                 {
                     var Var = G_Obj.response.Content.ReadAsStringAsync().Result;
@@ -272,12 +280,21 @@ namespace Savings.LoginMast
             lblLoading.IsRunning = false;
             if (Result == "\"1\"")
             {
-                G_Obj.response = await G_Obj.client.GetAsync(G_Obj.URL + "UserMaster/Mobileno?Uname=" + txtUserName.Text + "&Pwd=" + txtPwd.Text);
-                if (G_Obj.response.IsSuccessStatusCode)
+                try
                 {
-                    var var = G_Obj.response.Content.ReadAsStringAsync().Result;
-                    Result = Convert.ToString(var);
-                    App.Mobile = var.Replace('"', ' ').ToString().Trim();
+                    G_Obj.response = await G_Obj.client.GetAsync(G_Obj.URL + "UserMaster/Mobileno?Uname=" + Uri.EscapeDataString(txtUserName.Text) + "&Pwd=" + Uri.EscapeDataString(txtPwd.Text));
+                    if (G_Obj.response.IsSuccessStatusCode)
+                    {
+                        var var = G_Obj.response.Content.ReadAsStringAsync().Result;
+                        Result = Convert.ToString(var);
+                        App.Mobile = var.Replace('"', ' ').ToString().Trim();
+                    }
+                }
+                catch (System.Exception err)
+                {
+                    await DisplayAlert("Error", "Something Went Wrong." + System.Environment.NewLine + " Please Try Again Later", "OK");
+                    Content.IsEnabled = true;
+                    return;
                 }
                 if (App.Mobile.ToString() == "0")
                 {
@@ -290,15 +307,24 @@ namespace Savings.LoginMast
                 else
                 {
                     lblLoading.BindingContext = "Loading";
-                    G_Obj.response = await G_Obj.client.GetAsync(G_Obj.URL + "PaymentVerification/GetCheckData?UMOBILENO=" + App.Mobile.ToString());
-                    if (G_Obj.response.IsSuccessStatusCode)
+                    try
                     {
-                        var var = G_Obj.response.Content.ReadAsStringAsync().Result;
-                        Result = Convert.ToString(var);
-                        if (var.Replace('"', ' ').ToString().Trim() == "0")
+                        G_Obj.response = await G_Obj.client.GetAsync(G_Obj.URL + "PaymentVerification/GetCheckData?UMOBILENO=" + App.Mobile.ToString());
+                        if (G_Obj.response.IsSuccessStatusCode)
                         {
-                            await DisplayAlert(App.RootName, "Your previous payment not verified kindly wait for sometime", "OK");
+                            var var = G_Obj.response.Content.ReadAsStringAsync().Result;
+                            Result = Convert.ToString(var);
+                            if (var.Replace('"', ' ').ToString().Trim() == "0")
+                            {
+                                await DisplayAlert(App.RootName, "Your previous payment not verified kindly wait for sometime", "OK");
+                            }
                         }
+                    }
+                    catch (System.Exception err)
+                    {
+                        await DisplayAlert("Error", "Something Went Wrong." + System.Environment.NewLine + " Please Try Again Later", "OK");
+                        Content.IsEnabled = true;
+                        return;
                     }
 
                     try

@@ -34,13 +34,17 @@ namespace Savings.Models
             try
             {
                 string strURI = URL + Parameter;
-                WebProxy proxy = new WebProxy(strURI, true);
+                IWebProxy proxy = WebRequest.GetSystemWebProxy();
                 proxy.Credentials = CredentialCache.DefaultCredentials;
                 WebRequest GetRequest = WebRequest.Create(strURI);
                 GetRequest.Credentials = CredentialCache.DefaultCredentials;
                 GetRequest.Proxy = proxy;
-                var responseText = new System.IO.StreamReader(GetRequest.GetResponse().GetResponseStream()).ReadToEnd();
-                return responseText;
+                using (var GetResponse = GetRequest.GetResponse())
+                using (var reader = new System.IO.StreamReader(GetResponse.GetResponseStream()))
+                {
+                    var responseText = reader.ReadToEnd();
+                    return responseText;
+                }
             }
             catch { return "\"0\""; }
         }
