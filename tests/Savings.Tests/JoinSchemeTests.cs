@@ -21,6 +21,7 @@ namespace Savings.Tests
             Assert.Contains("Velli Sembu 6 |", list);
             Assert.Contains("** choose: Select Amount  [500] [1000] [2000] [Cancel]", Do("tap Velli Sembu 6", "tap Select Scheme Amount"));
             Assert.Contains("== JoinScheme", Do("answer Cancel"));
+            Assert.Contains("== JoinScheme", Do("tap Select Scheme Amount", "back"));
 
             var address = Do("tap Select Scheme Amount", "answer 1000");
             Assert.Contains("Velli Sembu 6\nAmount : 1000", address);

@@ -21,6 +21,18 @@ namespace Savings.Tests
         }
 
         [Fact]
+        public void AFailingLedgerIsAskedAgainOnlyOnceTheAlertIsAnswered()
+        {
+            SignIn();
+            var link = Break("Ledger/GetLiveSchemes");
+            Assert.Contains("This takes longer than Usual", Do("tap Ledger"));
+            Assert.Equal(1, link.Asked("Ledger/GetLiveSchemes"));
+            link.Failing = new string[0];
+            Assert.Contains("Swarna Nidhi 11 | View Details | Priya Raman", Do("answer Ok"));
+            Assert.Equal(2, link.Asked("Ledger/GetLiveSchemes"));
+        }
+
+        [Fact]
         public void APaidInstalmentShowsInTheLedger()
         {
             Control("APP_MAIN_TIME", "23:59:59,00:00:00");

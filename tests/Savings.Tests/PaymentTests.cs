@@ -26,6 +26,33 @@ namespace Savings.Tests
         }
 
         [Fact]
+        public void ASchemeWithoutAWeightLedgerFlagIsListedAsAnAmountLedger()
+        {
+            lock (Server.Data) foreach (var scheme in Server.Data.Schemes) scheme.WEIGHTLEDGER = null;
+            SignIn();
+            Assert.Contains("Swarna Nidhi 11 | 2000 | Priya Raman | Click to Pay", Do("tap PayDue"));
+            Assert.Contains("Swarna Nidhi 11 | View Details | Priya Raman", Do("back", "tap Ledger"));
+        }
+
+        [Fact]
+        public void AFailingServerIsAskedAgainAfterAPauseOrOnceTheAlertIsAnswered()
+        {
+            SignIn();
+            var link = Break("PayDue/GetLiveSchemes", "PayDue/GetallMissingData");
+            Assert.Contains("toast: Please Wait! We are fetching your Details", Do("tap PayDue"));
+            Assert.Equal(1, link.Asked("PayDue/GetLiveSchemes"));
+            link.Failing = new[] { "PayDue/GetallMissingData" };
+            Assert.Contains("GOLD11-1001", Do("wait 4000"));
+            Assert.Equal(2, link.Asked("PayDue/GetLiveSchemes"));
+
+            Assert.Contains("This takes longer than Usual", Do("tap GOLD11-1001"));
+            Assert.Equal(1, link.Asked("PayDue/GetallMissingData"));
+            link.Failing = new string[0];
+            Assert.Contains("Advance | Month | Amount | 3 |", Do("answer Ok"));
+            Assert.Equal(2, link.Asked("PayDue/GetallMissingData"));
+        }
+
+        [Fact]
         public void PayDueRefusesPaidMaturedPendingAndUnverifiedSchemes()
         {
             SignIn();

@@ -149,12 +149,12 @@ namespace Savings.Forms
         }
         async private void Join_Clicked(object sender, EventArgs e)
         {
-            // With no amount picked yet, the amounts are offered in an action sheet; Cancel leaves
-            // SELECT_AMOUNT null and stays on this page.
+            // With no amount picked yet, the amounts are offered in an action sheet; Cancel, or
+            // dismissing the sheet, leaves SELECT_AMOUNT null and stays on this page.
             if (Item.SELECT_AMOUNT == null)
             {
                 var _selAmt = await DisplayActionSheet("Select Amount","Cancel", null, Item.AMOUNT.ToArray());
-                if (_selAmt == "Cancel")
+                if (_selAmt == "Cancel" || _selAmt == null)
                     return;
                 Item.SELECT_AMOUNT = _selAmt;
             }

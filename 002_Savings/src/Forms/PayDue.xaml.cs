@@ -162,9 +162,8 @@ namespace Savings.Forms
                             x.StkPending = true;
                             x.Stkdet = false;
                         }
-                        // Throws if WEIGHTLEDGER is null; the surrounding catch then shows the
-                        // generic error and the list is not rebound.
-                        if(x.WEIGHTLEDGER.Contains("N"))
+                        // A null WEIGHTLEDGER counts as an amount ledger, as LOGO_AMOUNT has it.
+                        if(x.WEIGHTLEDGER == null || x.WEIGHTLEDGER.Contains("N"))
                         {
                             x.DISPLAYWEIGHT = false;
                         }
@@ -190,10 +189,11 @@ namespace Savings.Forms
                 }
                 else
                 {
-                    // Retries by calling the handler again with no delay or limit, so a server
-                    // that keeps failing keeps sending requests.
-                    this.ContentPage_Appearing(this, e);
+                    // Retries by calling the handler again after a pause, so a server that keeps
+                    // failing is asked once every few seconds.
                     DependencyService.Get<IMessage>().LongTime("Please Wait! We are fetching your Details");
+                    await Task.Delay(3500);
+                    this.ContentPage_Appearing(this, e);
                 }
             }
             catch (Exception ex)
@@ -216,8 +216,10 @@ namespace Savings.Forms
                 return;
             }
             var Item = lstMain.SelectedItem as LiveScheme;
-            // Checked first: an inactive scheme is also marked "Red". Item is null if the selection
-            // is cleared, and this line then throws outside any try.
+            // A cleared selection raises the event with no item, which is ignored.
+            if (Item == null)
+                return;
+            // Checked first: an inactive scheme is also marked "Red".
             if (Item.ACTIVE == "N")
             {
                 await DisplayAlert(App.RootName, "Authorized Pending", "Ok");

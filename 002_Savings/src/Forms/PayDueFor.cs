@@ -159,6 +159,7 @@ namespace Savings.Forms
 			}
 			catch
 			{
+				await base.DisplayAlert("Error", "Something Went Wrong." + global::System.Environment.NewLine + " Please Try Again Later", "Ok");
 			}
 		}
 
@@ -213,12 +214,14 @@ namespace Savings.Forms
 				}
 				else
 				{
-					this.BindData(groupcode, _schemetype);
 					await base.DisplayAlert(App.RootName, "This takes longer than Usual" + global::System.Environment.NewLine + "Please Wait", "Ok");
+					this.BindData(groupcode, _schemetype);
 				}
 			}
 			catch (Exception)
 			{
+				this.Fun_load(false);
+				await base.DisplayAlert("Error", "Something Went Wrong." + global::System.Environment.NewLine + " Please Try Again Later", "Ok");
 			}
 		}
 

@@ -257,10 +257,10 @@ namespace Savings.Forms
                     lstMain.ItemsSource = mod;
 
                     // DISPLAYWEIGHT is false when WEIGHTLEDGER contains "N" anywhere, as in "N" or
-                    // "NO". A null WEIGHTLEDGER throws and ends in the error alert.
+                    // "NO", or is null, which LOGO_AMOUNT also counts as an amount ledger.
                     foreach (LiveScheme x in mod)
                     {
-                        if (x.WEIGHTLEDGER.Contains("N"))
+                        if (x.WEIGHTLEDGER == null || x.WEIGHTLEDGER.Contains("N"))
                         {
                             x.DISPLAYWEIGHT = false;
                         }
@@ -282,11 +282,12 @@ namespace Savings.Forms
                 }
                 else
                 {
-                    // A non-success status restarts the whole load at once without awaiting it, so
-                    // the retry runs alongside this alert. This repeats for as long as the server
-                    // keeps failing.
-                    ContentPage_Appearing(this, e);
+                    // A non-success status restarts the whole load once the alert is answered; the
+                    // restarted load enables the page when it ends. This repeats for as long as the
+                    // server keeps failing.
                     await DisplayAlert(App.RootName, "This takes longer than Usual" + Environment.NewLine + "Please Wait", "Ok");
+                    ContentPage_Appearing(this, e);
+                    return;
                 }
             }
             catch (Exception ex)
