@@ -23,6 +23,6 @@ namespace Savings
             set { SetValue(ImageProperty, value); }
         }
         public static readonly BindableProperty ImageProperty =
-            BindableProperty.Create("Image", typeof(string), typeof(MyPicker), string.Empty, BindingMode.TwoWay);
+            BindableProperty.Create("Image", typeof(string), typeof(DatePickerCtrl), string.Empty, BindingMode.TwoWay);
     }
 }

@@ -88,7 +88,7 @@ namespace Savings
             try
             {
 
-                LogIn();
+                await LogIn();
             }
             catch (Exception ex)
             {
@@ -135,7 +135,7 @@ namespace Savings
 
                         if (list.Count > 0)
                         {
-
+                            txtPwd.Text = list[0].Password;
                             LogIn();
                         }
                         else
@@ -162,7 +162,7 @@ namespace Savings
                 if(!string.IsNullOrEmpty(usr) && !string.IsNullOrEmpty(pass))
                 {
 
-                    if (txtUserName.Text.Equals(usr) && txtPwd.Text.Equals(pass))
+                    if (txtUserName.Text.Equals(usr) && pass.Equals(txtPwd.Text))
                     {
 
                         LogIn();
@@ -181,7 +181,7 @@ namespace Savings
 
         }
 
-        public async void LogIn()
+        public async Task LogIn()
         {
             HigherQNA.ShowToolbar = false;
            string strCheckVersion = await CloudServices.APIGetCall(APIStrings.CheckVersion + APIStrings.StrVersion);
@@ -208,6 +208,8 @@ namespace Savings
 
                                 if (string.IsNullOrEmpty(txtUserName.Text))
                                 {
+                                    lblLoading.IsVisible = false;
+                                    lblLoading.IsRunning = false;
                                     msg("Please enter your Email id or Mobile number");
                                     txtUserName.Focus();
                                     return;
@@ -215,6 +217,8 @@ namespace Savings
 
                                 if (string.IsNullOrEmpty(txtPwd.Text))
                                 {
+                                    lblLoading.IsVisible = false;
+                                    lblLoading.IsRunning = false;
                                     msg("Please enter your Password");
                                     txtPwd.Focus();
                                     return;
@@ -228,14 +232,14 @@ namespace Savings
                                     Password = txtPwd.Text
                                 });
 
-                                var postandget = await CloudServices.APICall(APIStrings.mLogInpPUSH + $"username={txtUserName.Text}&password={txtPwd.Text}&apptype={APIStrings.AppType}&token={APIStrings.AppCenterToken}", ApiMethod.GET);
+                                var postandget = await CloudServices.APICall(APIStrings.mLogInpPUSH + $"username={Uri.EscapeDataString(txtUserName.Text)}&password={Uri.EscapeDataString(txtPwd.Text)}&apptype={APIStrings.AppType}&token={APIStrings.AppCenterToken}", ApiMethod.GET);
                                       
                                 if (!string.IsNullOrEmpty(postandget))
                                 {
                                     
                                     if (!string.IsNullOrEmpty(APIStrings.AppCenterToken))
                                     {
-                                        string PN = await CloudServices.APICall(APIStrings.PNRegister + $"username={this.txtUserName.Text}&password={this.txtPwd.Text}&devicetoken={APIStrings.AppCenterToken}&apptype={APIStrings.AppType}", ApiMethod.GET);
+                                        string PN = await CloudServices.APICall(APIStrings.PNRegister + $"username={Uri.EscapeDataString(this.txtUserName.Text)}&password={Uri.EscapeDataString(this.txtPwd.Text)}&devicetoken={APIStrings.AppCenterToken}&apptype={APIStrings.AppType}", ApiMethod.GET);
                                     }
 
                                     lblLoading.IsVisible = false;
@@ -315,7 +319,7 @@ namespace Savings
                                                     if (CrossFingerprint.IsAvailable)
                                                     {
 
-                                                        string strAut = await Task.Run(async () => await AddFingerAuth2());
+                                                        string strAut = await AddFingerAuth2();
 
 
                                                         var jRes2 = JsonConvert.DeserializeObject<AuthMessage>(strAut);

@@ -13,6 +13,6 @@ namespace Savings
             set { SetValue(ImageProperty, value); }
         }
         public static readonly BindableProperty ImageProperty =
-            BindableProperty.Create("Image", typeof(string), typeof(MyPicker), string.Empty, BindingMode.TwoWay);
+            BindableProperty.Create("Image", typeof(string), typeof(MyBreak), string.Empty, BindingMode.TwoWay);
     }
 }

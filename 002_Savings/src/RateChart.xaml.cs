@@ -30,10 +30,10 @@ namespace Savings
                 if (Str_Url.Length > 0)
                 {
                     // Substring assumes a reply of at least 2 characters, such as a quoted string:
-                    // it drops the first and last character. A 1-character reply throws and is
-                    // swallowed below.
+                    // it drops the first and last character. A 1-character reply throws and ends in
+                    // the alert below.
                     Str_Url = Str_Url.Substring(1, Str_Url.Length - 2);
-                    www_Website.Source = "http://" + Str_Url.Replace("http://", "");
+                    www_Website.Source = (Str_Url.Contains("://") ? "" : "http://") + Str_Url;
                 }
                 else
                 {
@@ -41,7 +41,11 @@ namespace Savings
                     await Navigation.PopAsync();
                 }
             }
-            catch (Exception ex) { }
+            catch (Exception ex)
+            {
+                await DisplayAlert("Error", "Something Went Wrong." + Environment.NewLine + " Please Try Again Later", "Ok");
+                await Navigation.PopAsync();
+            }
         }
 
         private void www_Website_Navigating(object sender, WebNavigatingEventArgs e)

@@ -83,7 +83,12 @@ namespace Savings
 				lblLoading.IsRunning = false;
 				slSignUp.InputTransparent = false;
 			}
-			catch (Exception) { }
+			catch (Exception)
+			{
+				lblLoading.IsRunning = false;
+				slSignUp.InputTransparent = false;
+				await DisplayAlert("Alert!", "Kindly check your internet connectivity...!", "Ok");
+			}
 		}
 
         private void TxtMail_Changed(object sender, TextChangedEventArgs e)
@@ -152,7 +157,12 @@ namespace Savings
 				lblLoading.IsRunning = false;
 				slOTP.InputTransparent = false;
 			}
-			catch (Exception) { }
+			catch (Exception)
+			{
+				lblLoading.IsRunning = false;
+				slOTP.InputTransparent = false;
+				await DisplayAlert("Alert!", "Kindly check your internet connectivity...!", "Ok");
+			}
 		}
 
 		void BtnSubOTP(object sender, EventArgs args)
@@ -197,7 +207,12 @@ namespace Savings
 				lblLoading.IsRunning = false;
 				slOTP.InputTransparent = false;
 			}
-			catch (Exception) { }
+			catch (Exception)
+			{
+				lblLoading.IsRunning = false;
+				slOTP.InputTransparent = false;
+				await DisplayAlert("Alert!", "Kindly check your internet connectivity...!", "Ok");
+			}
 		}
 		bool Check_EditBox()
 		{

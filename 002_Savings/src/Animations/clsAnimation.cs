@@ -133,7 +133,7 @@ namespace Savings.Animations
 
             if (content != null)
             {
-                _defaultTranslationY = content.TranslationX;
+                _defaultTranslationY = content.TranslationY;
                 var topOffset = GetTopOffset(content, page);
                 aggregatedDisappearingTask.Add(content.TranslateTo(content.TranslationX, topOffset, DurationOut,
                     EasingOut));

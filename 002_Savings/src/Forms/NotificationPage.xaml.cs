@@ -84,6 +84,7 @@ namespace Savings.Forms
             }
             catch (Exception ex1)
             {
+                Fun_Load(false);
                 await DisplayAlert("Alert", "Something went wrong" + Environment.NewLine + "Try Again Later", "Ok");
             }
         }

@@ -80,6 +80,7 @@ namespace Savings.Forms
         string UpiId = string.Empty;
         string status = string.Empty;
         int cnt = 0;
+        int settled = 0;
         bool isconnect = false;
         decimal number;  
 
@@ -99,9 +100,9 @@ namespace Savings.Forms
                 tapGestureRecognizer.Tapped += (s, ee) =>
                 {
                     stkSchemes.IsVisible = false;
-                    General.vw = ((ContentPage)this.Parent)?.Content as Grid;
+                    General.vw = (this.Parent as ContentPage)?.Content as Grid;
                     stkSchemes.Children.Clear();
-                    ((Grid)General.vw).Children.Clear();
+                    (General.vw as Grid)?.Children.Clear();
                 };
             }
         }
@@ -134,9 +135,9 @@ namespace Savings.Forms
                 if (IsConnected)
                 {
                     BoCode = General.TranMasterCode;
-                    // Commas are removed so the amount header carries a plain number, e.g. a value
-                    // formatted as "1,500.00" is sent as "1500.00".
-                    TxnAmount = number.ToString().Replace(",", "");
+                    // The amount header carries a plain number with a decimal point, e.g. "1500.00",
+                    // whatever the phone's culture.
+                    TxnAmount = number.ToString(System.Globalization.CultureInfo.InvariantCulture).Replace(",", "");
                     UpiId = General.upiid;                                  
                     var Req = new CFWebRequest()
                     {
@@ -341,7 +342,10 @@ namespace Savings.Forms
                         else
                         {
                             var acheck = 0.0;
-                            if (request.Description.ToString() == "Approved")
+                            // Only the first Approved reply settles the payment; a later one, from a
+                            // poll still in flight or a tick before the timer stops, is not settled
+                            // again.
+                            if (request.Description.ToString() == "Approved" && System.Threading.Interlocked.Exchange(ref settled, 1) == 0)
                             {
                                 // This local status shadows the string field status; it is still 0
                                 // when passed to UBalancetable, and set to 1 only afterwards.

@@ -91,8 +91,8 @@ namespace Savings.Forms
 
         /// <summary>
         /// Runs on every appearance. Hides the empty-schemes panel and the list and shows the
-        /// spinner before the request. Nothing happens when DashboardDetail.schemesList is empty,
-        /// so the spinner then stays up.
+        /// spinner before the request. When DashboardDetail.schemesList is empty nothing is
+        /// fetched and the empty panel shows.
         /// </summary>
         private async Task LoadAllScheme()
         {
@@ -102,24 +102,28 @@ namespace Savings.Forms
             {
                 var xContent = await WebAPIServices.GetAsync("GetAllCustmerPendingAmount?CustomerID=" + App.CustomerDetail.CustomerID);
 
-                // A null or empty response returns with the spinner still visible and both the
-                // list and the empty panel hidden.
+                // A null or empty response hides the spinner and returns with both the list and
+                // the empty panel hidden.
+                lblLoading.IsVisible = false;
                 if (string.IsNullOrEmpty(xContent))
                     return;
 
-                lblLoading.IsVisible = false;
-
                 // The deserialized result also replaces DashboardDetail.schemesList. If it comes
                 // back empty, later appearances skip the fetch because of the Count check above.
-                DashboardDetail.schemesList = xPaymentHistoryList = JsonConvert.DeserializeObject<List<AllPendingAmount>>(xContent);
+                DashboardDetail.schemesList = xPaymentHistoryList = JsonConvert.DeserializeObject<List<AllPendingAmount>>(xContent) ?? new List<AllPendingAmount>();
 
                 // Clearing first means an empty result leaves no rows from an earlier load.
                 lstMain.ItemsSource = null;
-                // Both the empty panel and the list are shown whatever the count, so the panel
-                // appears even when rows are listed.
-                stkSchemes.IsVisible = lstMain.IsVisible = true;
+                // The empty panel shows only when no rows came back.
+                lstMain.IsVisible = true;
+                stkSchemes.IsVisible = xPaymentHistoryList.Count == 0;
                 if (xPaymentHistoryList.Count > 0)
                     lstMain.ItemsSource = xPaymentHistoryList;
+            }
+            else
+            {
+                lblLoading.IsVisible = false;
+                stkSchemes.IsVisible = true;
             }
         }
 

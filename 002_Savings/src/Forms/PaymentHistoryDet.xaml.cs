@@ -75,6 +75,8 @@ namespace Savings.Forms
         {
             if (!CrossConnectivity.Current.IsConnected)
             {
+                lblLoading.IsVisible = false;
+                lblLoading.IsRunning = false;
                 await DisplayAlert(App.RootName, "Unstable Internet connection", "OK");
                 return;
             }         

@@ -40,10 +40,7 @@ namespace Savings.Forms
                 }
                 // On a failed status the previous list is kept, so the notice reflects the last
                 // successful load; the list starts empty, so a first failure shows it.
-                if(lstview.Count==0)
-                {
-                    stkTranview.IsVisible = true;
-                }
+                stkTranview.IsVisible = lstview.Count == 0;
                 Fun_load(false);
             }
             catch

@@ -20,17 +20,26 @@ namespace Savings.Forms
         }
         private async void ContentPage_AppearingAsync(object sender, EventArgs e)
         {
-            G_Obj.response = await G_Obj.client.GetAsync(G_Obj.URL + "SoftControl/GetSoftControl?CTL=WEBSITE_URL");
-            string JsonData = (Convert.ToString(G_Obj.response.Content.ReadAsStringAsync().Result));
-            // An empty body means no address came back, so the page reports it and leaves.
-            if (JsonData.Length > 0)
+            try
             {
-                JsonData = JsonData.Substring(1, JsonData.Length - 2);
-                www_Website.Source = "http://" + (JsonData.Replace("http://", ""));
+                G_Obj.response = await G_Obj.client.GetAsync(G_Obj.URL + "SoftControl/GetSoftControl?CTL=WEBSITE_URL");
+                string JsonData = (Convert.ToString(G_Obj.response.Content.ReadAsStringAsync().Result));
+                // An error status or an empty address means no address came back, so the page
+                // reports it and leaves. An address without a scheme is loaded over http.
+                if (G_Obj.response.IsSuccessStatusCode && JsonData.Length > 2)
+                {
+                    JsonData = JsonData.Substring(1, JsonData.Length - 2);
+                    www_Website.Source = (JsonData.Contains("://") ? "" : "http://") + JsonData;
+                }
+                else
+                {
+                    await DisplayAlert(App.RootName, "Page Not Found", "Ok");
+                    await Navigation.PopAsync();
+                }
             }
-            else
+            catch (Exception)
             {
-                await DisplayAlert(App.RootName, "Page Not Found", "Ok");
+                await DisplayAlert("Error", "Something Went Wrong." + Environment.NewLine + " Please Try Again Later", "Ok");
                 await Navigation.PopAsync();
             }
         }

@@ -49,7 +49,7 @@ namespace Savings.Forms
                         {
                             Tnc_URL = Convert.ToString(G_Obj.response.Content.ReadAsStringAsync().Result);
                             Tnc_URL = JsonConvert.DeserializeObject<string>(Tnc_URL);
-                            www_Terms.Source = "http://" + Tnc_URL.Replace("http://", "");
+                            www_Terms.Source = (Tnc_URL.Contains("://") ? "" : "http://") + Tnc_URL;
                         }
                     }
                 }

@@ -19,13 +19,17 @@ namespace Savings.Droid.Renderers
         {
             base.OnElementChanged(e);
 
-            // Hook events and build the detector only on first attachment, so handlers are not
-            // subscribed twice.
+            // Hook events only on first attachment, so handlers are not subscribed twice; the
+            // listener and detector are built for each new element, so a reused renderer raises
+            // the event on the element it now shows.
             if (e.OldElement == null)
             {
                 GenericMotion += HandleGenericMotion;
                 Touch += HandleTouch;
-
+            }
+            if (e.NewElement != null)
+            {
+                _detector?.Dispose();
                 _listener = new LongPressListener(Element);
                 _detector = new GestureDetector(_listener);
             }
