@@ -11,7 +11,8 @@ namespace Savings.Tests
 {
     /// <summary>
     /// A bad link between the app and its server: passes each request on, but answers 503 to the
-    /// paths that start with one of the failing prefixes. Counts the requests per path.
+    /// paths that start with one of the failing prefixes and drops the connection of those that
+    /// start with a dropping one. Counts the requests per path.
     /// </summary>
     public sealed class FlakyLink : IDisposable
     {
@@ -24,6 +25,8 @@ namespace Savings.Tests
 
         /// <summary>The path prefixes answered 503; an empty list heals the link.</summary>
         public string[] Failing { get; set; }
+
+        public string[] Dropping { get; set; } = new string[0];
 
         public FlakyLink(string server, params string[] failing)
         {
@@ -50,6 +53,11 @@ namespace Savings.Tests
                 catch (Exception) { return; }
                 var path = ctx.Request.Url.PathAndQuery.TrimStart('/');
                 paths.Enqueue(path);
+                if (Dropping.Any(f => path.StartsWith(f, StringComparison.OrdinalIgnoreCase)))
+                {
+                    ctx.Response.Abort();
+                    continue;
+                }
                 if (Failing.Any(f => path.StartsWith(f, StringComparison.OrdinalIgnoreCase)))
                 {
                     ctx.Response.StatusCode = 503;

@@ -50,6 +50,9 @@ namespace Savings.Tests
             link.Failing = new string[0];
             Assert.Contains("Advance | Month | Amount | 3 |", Do("answer Ok"));
             Assert.Equal(2, link.Asked("PayDue/GetallMissingData"));
+
+            link.Dropping = new[] { "PayDue/GetallMissingData" };
+            Assert.Contains("Something Went Wrong.", Do("back", "tap GOLD11-1001"));
         }
 
         [Fact]

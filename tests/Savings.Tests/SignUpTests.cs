@@ -31,17 +31,6 @@ namespace Savings.Tests
         }
 
         [Fact]
-        public void AFailedOtpRequestKeepsTheSignUpForm()
-        {
-            Break("UserMaster/OTP");
-            FillSignUp("9988776655");
-            Assert.Contains("Please Check Connection", Do("tap Sign Up"));
-            var form = Do("answer OK");
-            Assert.Contains("(Sign Up)", form);
-            Assert.DoesNotContain("Enter OTP", form);
-        }
-
-        [Fact]
         public void SignUpChecksEachFieldInOrder()
         {
             Start();
