@@ -42,7 +42,10 @@ namespace Savings.Tests
         }
 
         /// <summary>How many requests asked for a path starting with this prefix.</summary>
-        public int Asked(string prefix) => paths.Count(p => p.StartsWith(prefix, StringComparison.OrdinalIgnoreCase));
+        public int Asked(string prefix) => paths.Count(p => Under(p, prefix));
+
+        static bool Under(string path, params string[] prefixes) =>
+            prefixes.Any(f => path.StartsWith(f, StringComparison.OrdinalIgnoreCase));
 
         async Task Serve()
         {
@@ -53,12 +56,12 @@ namespace Savings.Tests
                 catch (Exception) { return; }
                 var path = ctx.Request.Url.PathAndQuery.TrimStart('/');
                 paths.Enqueue(path);
-                if (Dropping.Any(f => path.StartsWith(f, StringComparison.OrdinalIgnoreCase)))
+                if (Under(path, Dropping))
                 {
                     ctx.Response.Abort();
                     continue;
                 }
-                if (Failing.Any(f => path.StartsWith(f, StringComparison.OrdinalIgnoreCase)))
+                if (Under(path, Failing))
                 {
                     ctx.Response.StatusCode = 503;
                     ctx.Response.Close();
