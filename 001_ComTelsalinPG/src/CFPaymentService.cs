@@ -105,8 +105,6 @@ namespace Com.Telsalin.PG
                 /// <summary>
                 ///If you want to change the UI according to your app so that the payment screen blends nicely with your app, use this 
                 /// </summary>
-                ///
-
         public void SetTheme(Color ToolbarColor, bool IsTextWhite)
         {
             ThemeColor = ToolbarColor;
@@ -214,10 +212,9 @@ namespace Com.Telsalin.PG
                     if (e.Url.StartsWith("custom-mob-sdk://"))
                     {
                         e.Cancel = true;
-                        String response = e.Url;
                         // Splits at the first "TransactionResponse" only (count 2), so a later
                         // occurrence stays inside the payload that is passed on.
-                        var stringArray = response.Split(new[] { "TransactionResponse" }, 2, StringSplitOptions.None);
+                        var stringArray = e.Url.Split(new[] { "TransactionResponse" }, 2, StringSplitOptions.None);
                         if (stringArray.Length > 1)
                         {
                             // The payload is URL-decoded and then every "#{" and "}" is removed,
