@@ -49,24 +49,24 @@ namespace Savings.Forms
             try
             {
                 AppVer = Assembly.GetExecutingAssembly().GetName().Version.ToString();
-                string OldVer = "";
-                string GetVersion = "";
+                string maintenanceWindow = "";
+                string content = "";
 
                 G_Obj.response = await G_Obj.client.GetAsync(G_Obj.URL + "SoftControl/GetSoftControl?CTL=APP_MAIN_TIME");
 
                 if (G_Obj.response.IsSuccessStatusCode)
                 {
-                    GetVersion = Convert.ToString(G_Obj.response.Content.ReadAsStringAsync().Result);
+                    content = Convert.ToString(G_Obj.response.Content.ReadAsStringAsync().Result);
                     // Escaped quotes are removed first, then any remaining quote becomes a space
                     // that Trim drops at the ends.
-                    GetVersion = GetVersion.Replace(@"/""", "");
-                    GetVersion = GetVersion.Replace('"', ' ');
-                    OldVer = GetVersion.Trim();
+                    content = content.Replace(@"/""", "");
+                    content = content.Replace('"', ' ');
+                    maintenanceWindow = content.Trim();
                 }
                 // The control value must read "HH:mm:ss,HH:mm:ss" once quotes are stripped. If the
-                // request fails, OldVer stays empty, a[1] throws, and the catch lets payment
+                // request fails, maintenanceWindow stays empty, a[1] throws, and the catch lets payment
                 // proceed.
-                string[] a = OldVer.Split(',');
+                string[] a = maintenanceWindow.Split(',');
                 string[] b = a[0].Split(':');
                 string[] c = a[1].Split(':');
 
@@ -125,8 +125,7 @@ namespace Savings.Forms
                         // open until 15 Dec inclusive.
                         DateTime a = Convert.ToDateTime(x.JOINDATE);
                         DateTime b = a.AddMonths(Convert.ToInt32(x.NOOFINS));
-                        DateTime c = default(DateTime);
-                        c = DateTime.Now;
+                        DateTime c = DateTime.Now;
                         // After that end date the scheme is shown as paid regardless of how many
                         // instalments were paid.
                         if (c.Date <= b.Date)

@@ -1,5 +1,4 @@
 using System;
-using System.CodeDom.Compiler;
 using System.Collections;
 using System.Collections.ObjectModel;
 using System.Linq;
@@ -17,34 +16,24 @@ namespace Savings.Forms
 	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class PayDueFor : ContentPage
 	{
-		[GeneratedCode("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]
 		private ActivityIndicator lblLoading;
 
-		[GeneratedCode("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]
 		private StackLayout stkSchemes;
 
-		[GeneratedCode("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]
 		private ListView lstMain;
 
-		[GeneratedCode("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]
 		private StackLayout stkPay;
 
-		[GeneratedCode("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]
 		private RadioButton Rbtnupi;
 
-		[GeneratedCode("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]
 		private RadioButton Rbtnothers;
 
-		[GeneratedCode("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]
 		private Label lblselected;
 
-		[GeneratedCode("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]
 		private Label lblAmt;
 
-		[GeneratedCode("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]
 		private CheckBox boolupi;
 
-		[GeneratedCode("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]
 		private Button btnpay;
 
 		private Methods G_Obj = new Methods();
@@ -99,31 +88,21 @@ namespace Savings.Forms
 			try
 			{
 				this.AppVer = Assembly.GetExecutingAssembly().GetName().Version.ToString();
-				string OldVer = "";
+				string maintenanceWindow = "";
 				string content = "";
-				Methods g_Obj = this.G_Obj;
-				g_Obj.response = await this.G_Obj.client.GetAsync(G_Obj.URL + "SoftControl/GetSoftControl?CTL=APP_MAIN_TIME");
+				this.G_Obj.response = await this.G_Obj.client.GetAsync(G_Obj.URL + "SoftControl/GetSoftControl?CTL=APP_MAIN_TIME");
 				if (this.G_Obj.response.IsSuccessStatusCode)
 				{
 					content = Convert.ToString(this.G_Obj.response.Content.ReadAsStringAsync().Result);
 					content = content.Replace("/\"", "");
 					content = content.Replace('"', ' ');
-					OldVer = content.Trim();
+					maintenanceWindow = content.Trim();
 				}
-				string[] timestamp = OldVer.Split(new char[]
-				{
-					','
-				});
-				string[] starttime = timestamp[0].Split(new char[]
-				{
-					':'
-				});
-				string[] endtime = timestamp[1].Split(new char[]
-				{
-					':'
-				});
-				TimeSpan M_STARTTIME = new TimeSpan((int)Convert.ToInt16(starttime[0]), (int)Convert.ToInt16(starttime[1]), (int)Convert.ToInt16(starttime[2]));
-				TimeSpan M_ENDTIME = new TimeSpan((int)Convert.ToInt16(endtime[0]), (int)Convert.ToInt16(endtime[1]), (int)Convert.ToInt16(endtime[2]));
+				string[] timestamp = maintenanceWindow.Split(',');
+				string[] starttime = timestamp[0].Split(':');
+				string[] endtime = timestamp[1].Split(':');
+				TimeSpan M_STARTTIME = new TimeSpan(Convert.ToInt16(starttime[0]), Convert.ToInt16(starttime[1]), Convert.ToInt16(starttime[2]));
+				TimeSpan M_ENDTIME = new TimeSpan(Convert.ToInt16(endtime[0]), Convert.ToInt16(endtime[1]), Convert.ToInt16(endtime[2]));
 				TimeSpan Ctime = DateTime.Now.TimeOfDay;
 				if (Ctime >= M_STARTTIME || Ctime <= M_ENDTIME)
 				{
@@ -149,8 +128,7 @@ namespace Savings.Forms
 				this.lstMain.EndRefresh();
 				this.Rbtnupi.IsChecked = Payment.UPI;
 				string content = "";
-				Methods g_Obj = this.G_Obj;
-				g_Obj.response = await this.G_Obj.client.GetAsync(G_Obj.URL + "SoftControl/GetSoftControl?CTL=PAYMENTBLOCK_ALERT");
+				this.G_Obj.response = await this.G_Obj.client.GetAsync(G_Obj.URL + "SoftControl/GetSoftControl?CTL=PAYMENTBLOCK_ALERT");
 				if (this.G_Obj.response.IsSuccessStatusCode)
 				{
 					content = Convert.ToString(this.G_Obj.response.Content.ReadAsStringAsync().Result);
@@ -159,7 +137,7 @@ namespace Savings.Forms
 			}
 			catch
 			{
-				await base.DisplayAlert("Error", "Something Went Wrong." + global::System.Environment.NewLine + " Please Try Again Later", "Ok");
+				await base.DisplayAlert("Error", "Something Went Wrong." + Environment.NewLine + " Please Try Again Later", "Ok");
 			}
 		}
 
@@ -167,8 +145,7 @@ namespace Savings.Forms
 		{
 			try
 			{
-				Methods g_Obj = this.G_Obj;
-				g_Obj.response = await this.G_Obj.client.GetAsync(((this.G_Obj.URL + "PayDue/GetallMissingData?groupcode=") + groupcode) + "&Umobileno=" + App.Mobile);
+				this.G_Obj.response = await this.G_Obj.client.GetAsync(this.G_Obj.URL + "PayDue/GetallMissingData?groupcode=" + groupcode + "&Umobileno=" + App.Mobile);
 				if (G_Obj.response.IsSuccessStatusCode)
 				{
 					string content = Convert.ToString(this.G_Obj.response.Content.ReadAsStringAsync().Result);
@@ -214,14 +191,14 @@ namespace Savings.Forms
 				}
 				else
 				{
-					await base.DisplayAlert(App.RootName, "This takes longer than Usual" + global::System.Environment.NewLine + "Please Wait", "Ok");
+					await base.DisplayAlert(App.RootName, "This takes longer than Usual" + Environment.NewLine + "Please Wait", "Ok");
 					this.BindData(groupcode, _schemetype);
 				}
 			}
 			catch (Exception)
 			{
 				this.Fun_load(false);
-				await base.DisplayAlert("Error", "Something Went Wrong." + global::System.Environment.NewLine + " Please Try Again Later", "Ok");
+				await base.DisplayAlert("Error", "Something Went Wrong." + Environment.NewLine + " Please Try Again Later", "Ok");
 			}
 		}
 
@@ -293,21 +270,19 @@ namespace Savings.Forms
 				{
 					for (int i = 0; i <= this.payduefor.Count - 1; i++)
 					{
-						bool flag = this.payduefor[i].INSTALLMENT < currentSelected.INSTALLMENT && !this.payduefor[i].Selected && currentSelected.Selected;
-						if (flag)
+						if (this.payduefor[i].INSTALLMENT < currentSelected.INSTALLMENT && !this.payduefor[i].Selected && currentSelected.Selected)
 						{
 							await base.DisplayAlert(App.RootName, "Select Current Installment", "OK");
-							IEnumerable itemsSource2 = this.lstMain.ItemsSource;
-							foreach (App.PayDuesFor item2 in itemsSource2)
+							IEnumerable itemsSource = this.lstMain.ItemsSource;
+							foreach (App.PayDuesFor item in itemsSource)
 							{
-								item2.Selected = false;
+								item.Selected = false;
 							}
 							this.lstMain.ItemsSource = null;
-							this.lstMain.ItemsSource = itemsSource2;
+							this.lstMain.ItemsSource = itemsSource;
 							return;
 						}
-						bool flag2 = this.payduefor[i].INSTALLMENT > currentSelected.INSTALLMENT && this.payduefor[i].Selected && !currentSelected.Selected;
-						if (flag2)
+						if (this.payduefor[i].INSTALLMENT > currentSelected.INSTALLMENT && this.payduefor[i].Selected && !currentSelected.Selected)
 						{
 							await base.DisplayAlert(App.RootName, "Select Current Installment", "OK");
 							IEnumerable itemsSource = this.lstMain.ItemsSource;
@@ -323,22 +298,20 @@ namespace Savings.Forms
 				}
 				foreach (App.PayDuesFor pay in this.payduefor)
 				{
-					bool selected = pay.Selected;
-					if (selected)
+					if (pay.Selected)
 					{
 						this.selectedList.Add(pay);
 					}
 				}
-				this.lblselected.Text = this.selectedList.Count<App.PayDuesFor>().ToString();
-				this.lblAmt.Text = this.selectedList.Sum((App.PayDuesFor s) => s.AMOUNT).ToString();
+				this.lblselected.Text = this.selectedList.Count().ToString();
+				this.lblAmt.Text = this.selectedList.Sum(s => s.AMOUNT).ToString();
 				if (this.selectedList == null)
 				{
 					await clsAnimation.Ani_FadeDown(this.stkPay);
 				}
 				else
 				{
-					bool flag3 = this.selectedList.Count == 0;
-					if (flag3)
+					if (this.selectedList.Count == 0)
 					{
 						await clsAnimation.Ani_FadeDown(this.stkPay);
 					}
@@ -445,7 +418,7 @@ namespace Savings.Forms
                 BackgroundColor = (Color)resources["Color6"]
             };
             lstMain.ItemSelected += lstMain_ItemSelected;
-            lstMain.ItemTemplate = new DataTemplate(new il { root = this }.LoadDataTemplate);
+            lstMain.ItemTemplate = new DataTemplate(new InstalmentCellTemplate { root = this }.LoadDataTemplate);
 
             var scrollView = new ScrollView
             {

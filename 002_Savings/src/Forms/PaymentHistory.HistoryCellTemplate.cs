@@ -23,10 +23,8 @@ namespace Savings.Forms
             /// </summary>
             internal object LoadDataTemplate()
             {
-                //ViewCell
                 ViewCell vc = new ViewCell();
 
-                //Frame
                 Frame frm = new Frame()
                 {
                     Margin = new Thickness(2, 5, 2, 5),
@@ -36,41 +34,35 @@ namespace Savings.Forms
                     HasShadow = true
                 };
 
-                //StackLayout 
                 StackLayout stk = new StackLayout()
                 {
                     Orientation = StackOrientation.Horizontal,
                     HorizontalOptions = LayoutOptions.FillAndExpand
                 };
 
-                //StackLayout 
                 StackLayout stkFull = new StackLayout()
                 {
                     HorizontalOptions = LayoutOptions.FillAndExpand
                 };
 
-                //Frame
                 Frame frmHeader = new Frame()
                 {
                     HorizontalOptions = LayoutOptions.FillAndExpand,
                     Padding = new Thickness(5, 2)
                 };
 
-                //Layout
                 StackLayout stckHeader = new StackLayout()
                 {
                     HorizontalOptions = LayoutOptions.FillAndExpand,
                     VerticalOptions = LayoutOptions.Start
                 };
 
-                //Layout
                 StackLayout stckTitle = new StackLayout()
                 {
                     HorizontalOptions = LayoutOptions.FillAndExpand,
                     VerticalOptions = LayoutOptions.Start
                 };
 
-                //Label
                 Label lblSchemeName = new Label();
                 // The binding path is resolved against the cell's BindingContext, which the list
                 // sets to the row item.
@@ -86,7 +78,6 @@ namespace Savings.Forms
                 lblSchemeName.HorizontalTextAlignment = TextAlignment.Center;
                 stckTitle.Children.Add(lblSchemeName);
 
-                //Frame
                 Frame frmView = new Frame();
                 frmView.Padding = new Thickness(5, 1);
                 frmView.CornerRadius = 5;
@@ -95,7 +86,6 @@ namespace Savings.Forms
                 frmView.BackgroundColor = (Color)Application.Current.Resources["Color2"];
                 frmView.HorizontalOptions = LayoutOptions.End;
 
-                //Label
                 Label lblView = new Label();
                 // This is fixed text, not bound. The tag only looks like a button: no tap gesture
                 // is attached to it in this template.
@@ -116,7 +106,6 @@ namespace Savings.Forms
                 stckTitle.Children.Add(frmView);
                 stckHeader.Children.Add(stckTitle);
 
-                //Layout
                 StackLayout stckName = new StackLayout()
                 {
                     HorizontalOptions = LayoutOptions.FillAndExpand,
@@ -124,7 +113,6 @@ namespace Savings.Forms
                     Orientation = StackOrientation.Horizontal
                 };
 
-                //Label
                 Label lblPName = new Label();
                 lblPName.SetBinding(Label.TextProperty, "PNAME");
                 lblPName.FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label));
@@ -133,7 +121,6 @@ namespace Savings.Forms
                 lblPName.HorizontalOptions = LayoutOptions.StartAndExpand;
                 stckName.Children.Add(lblPName);
 
-                //Label
                 Label lblRs = new Label();
                 // The currency prefix is a separate label, so INSAMOUNT should be bound as a bare
                 // number, without its own symbol.
@@ -146,7 +133,6 @@ namespace Savings.Forms
                 lblRs.HorizontalOptions = LayoutOptions.EndAndExpand;
                 stckName.Children.Add(lblRs);
 
-                //Label
                 Label lblInsAmount = new Label();
                 // This binding has no converter or StringFormat, so the value is shown as its
                 // ToString() text.
@@ -163,7 +149,6 @@ namespace Savings.Forms
                 frmHeader.Content = stckHeader;
                 stkFull.Children.Add(frmHeader);
 
-                //Layout
                 StackLayout stckDetails = new StackLayout()
                 {
                     HorizontalOptions = LayoutOptions.FillAndExpand,
@@ -171,7 +156,6 @@ namespace Savings.Forms
                     Orientation = StackOrientation.Horizontal
                 };
 
-                //Layout
                 StackLayout stckRow1 = new StackLayout()
                 {
                     HorizontalOptions = LayoutOptions.FillAndExpand,
@@ -180,13 +164,11 @@ namespace Savings.Forms
                     Spacing = 0
                 };
 
-                //Layout
                 StackLayout stckFL = new StackLayout()
                 {
                     HorizontalOptions = LayoutOptions.StartAndExpand
                 };
 
-                //Label
                 Label lblGroup = new Label()
                 {
                     FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label)),
@@ -201,7 +183,6 @@ namespace Savings.Forms
                 // hiding a label in one column means doing the same in the other two.
                 stckFL.Children.Add(lblGroup);
 
-                //Label
                 Label lblPaidInsTitle = new Label()
                 {
                     FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label)),
@@ -212,7 +193,6 @@ namespace Savings.Forms
                 };
                 stckFL.Children.Add(lblPaidInsTitle);
 
-                //Label
                 Label lblAmtTitle = new Label()
                 {
                     FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label)),
@@ -226,13 +206,11 @@ namespace Savings.Forms
                 // stack are placed in the order they are added.
                 stckRow1.Children.Add(stckFL);
 
-                //Layout
                 StackLayout stckFor = new StackLayout()
                 {
                     HorizontalOptions = LayoutOptions.Start
                 };
 
-                //Label
                 Label lblFor1 = new Label()
                 {
                     Text = ":",
@@ -245,7 +223,6 @@ namespace Savings.Forms
                 // caption width.
                 stckFor.Children.Add(lblFor1);
 
-                //Label
                 Label lblFor2 = new Label()
                 {
                     Text = ":",
@@ -256,7 +233,6 @@ namespace Savings.Forms
                 };
                 stckFor.Children.Add(lblFor2);
 
-                //Label
                 Label lblFor3 = new Label()
                 {
                     Text = ":",
@@ -268,13 +244,11 @@ namespace Savings.Forms
                 stckFor.Children.Add(lblFor3);
                 stckRow1.Children.Add(stckFor);
 
-                //Layout
                 StackLayout stckFR = new StackLayout()
                 {
                     HorizontalOptions = LayoutOptions.EndAndExpand
                 };
 
-                //Label
                 Label lblGroupCode = new Label()
                 {
                     FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label)),
@@ -288,7 +262,6 @@ namespace Savings.Forms
                 lblGroupCode.SetBinding(Label.TextProperty, "GROUPCODE");
                 stckFR.Children.Add(lblGroupCode);
 
-                //Label
                 Label lblPaidIns = new Label()
                 {
                     FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label)),
@@ -302,7 +275,6 @@ namespace Savings.Forms
                 lblPaidIns.SetBinding(Label.TextProperty, "PAINDINS");
                 stckFR.Children.Add(lblPaidIns);
 
-                //Label
                 Label lblPaidAmt = new Label()
                 {
                     FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label)),
@@ -318,7 +290,6 @@ namespace Savings.Forms
                 stckRow1.Children.Add(stckFR);
                 stckDetails.Children.Add(stckRow1);
 
-                //Layout
                 StackLayout stckRow2 = new StackLayout()
                 {
                     HorizontalOptions = LayoutOptions.FillAndExpand,
@@ -327,13 +298,11 @@ namespace Savings.Forms
                     Spacing = 0
                 };
 
-                //Layout
                 StackLayout stckTitles = new StackLayout()
                 {
                     HorizontalOptions = LayoutOptions.StartAndExpand
                 };
 
-                //Label
                 Label lblRegNo = new Label()
                 {
                     FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label)),
@@ -348,7 +317,6 @@ namespace Savings.Forms
                 // aligned. To show this line, all three must be made visible together.
                 stckTitles.Children.Add(lblRegNo);
 
-                //Label
                 Label lblTotalIns = new Label()
                 {
                     FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label)),
@@ -359,7 +327,6 @@ namespace Savings.Forms
                 };
                 stckTitles.Children.Add(lblTotalIns);
 
-                //Label
                 Label lblWeighttitle = new Label()
                 {
                     FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label)),
@@ -376,13 +343,11 @@ namespace Savings.Forms
                 stckTitles.Children.Add(lblWeighttitle);
                 stckRow2.Children.Add(stckTitles);
 
-                //Layout
                 StackLayout stckFor2 = new StackLayout()
                 {
                     HorizontalOptions = LayoutOptions.Start
                 };
 
-                //Label
                 Label lblFor4 = new Label()
                 {
                     Text = ":",
@@ -395,7 +360,6 @@ namespace Savings.Forms
                 // Kept hidden to match the hidden Reg No caption and value.
                 stckFor2.Children.Add(lblFor4);
 
-                //Label
                 Label lblFor5 = new Label()
                 {
                     Text = ":",
@@ -406,7 +370,6 @@ namespace Savings.Forms
                 };
                 stckFor2.Children.Add(lblFor5);
 
-                //Label
                 Label lblFor6 = new Label()
                 {
                     Text = ":",
@@ -421,13 +384,11 @@ namespace Savings.Forms
                 stckFor2.Children.Add(lblFor6);
                 stckRow2.Children.Add(stckFor2);
 
-                //Layout
                 StackLayout stckValues = new StackLayout()
                 {
                     HorizontalOptions = LayoutOptions.EndAndExpand
                 };
 
-                //Label
                 Label lblRegNoVal = new Label()
                 {
                     FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label)),
@@ -442,7 +403,6 @@ namespace Savings.Forms
                 lblRegNoVal.SetBinding(Label.TextProperty, "REGNO");
                 stckValues.Children.Add(lblRegNoVal);
 
-                //Label
                 Label lblTotalInsVal = new Label()
                 {
                     FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label)),
@@ -454,7 +414,6 @@ namespace Savings.Forms
                 lblTotalInsVal.SetBinding(Label.TextProperty, "NOOFINS");
                 stckValues.Children.Add(lblTotalInsVal);
 
-                //Label
                 Label lblWeightVal = new Label()
                 {
                     FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label)),

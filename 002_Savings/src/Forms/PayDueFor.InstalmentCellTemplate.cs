@@ -2,8 +2,8 @@ namespace Savings.Forms {
     using Xamarin.Forms;
     
     
-    public partial class PayDueFor : global::Xamarin.Forms.ContentPage {
-        private sealed partial class il {
+    public partial class PayDueFor : ContentPage {
+        private sealed class InstalmentCellTemplate {
             internal PayDueFor root;
 
             internal object LoadDataTemplate() {

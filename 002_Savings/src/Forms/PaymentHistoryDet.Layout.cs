@@ -263,8 +263,6 @@ namespace Savings.Forms {
             lstMain.HasUnevenRows = true;
             lstMain.SeparatorVisibility = SeparatorVisibility.None;
             var templateLoader = new HistoryItemTemplate();
-            templateLoader.parentValues = new object[] { itemTemplate, lstMain, listLayout, mainLayout, rootGrid, this };
-            templateLoader.root = this;
             ((IDataTemplate)itemTemplate).LoadTemplate = templateLoader.LoadDataTemplate;
             lstMain.ItemTemplate = itemTemplate;
             listLayout.Children.Add(lstMain);
@@ -281,7 +279,7 @@ namespace Savings.Forms {
         }
 
         private void __InitComponentRuntime() {
-            global::Xamarin.Forms.Xaml.Extensions.LoadFromXaml(this, typeof(PaymentHistoryDet));
+            Xamarin.Forms.Xaml.Extensions.LoadFromXaml(this, typeof(PaymentHistoryDet));
         }
 
         private object FindStaticResource(string key) {

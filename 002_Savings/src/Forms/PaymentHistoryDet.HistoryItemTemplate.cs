@@ -9,11 +9,8 @@ namespace Savings.Forms
 {
     public partial class PaymentHistoryDet : ContentPage
     {
-        private sealed partial class HistoryItemTemplate
+        private sealed class HistoryItemTemplate
         {
-            internal object[] parentValues;
-            internal PaymentHistoryDet root;
-
             /// <summary>
             /// Builds the row cell for the payment history list: instalment number on the left,
             /// receipt details in three aligned columns, then the payment mode tag and the
