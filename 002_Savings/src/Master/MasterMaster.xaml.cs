@@ -45,14 +45,14 @@ namespace Savings.Master
 		private void __InitComponentRuntime()
 		{
 			// Must run before the lookups, since the names exist only after loading.
-			global::Xamarin.Forms.Xaml.Extensions.LoadFromXaml<global::Savings.Master.MasterMaster>(this, typeof(global::Savings.Master.MasterMaster));
-			lblCompany = global::Xamarin.Forms.NameScopeExtensions.FindByName<global::Xamarin.Forms.Label>((Element)this, "lblCompany");
-			lblUser = global::Xamarin.Forms.NameScopeExtensions.FindByName<global::Xamarin.Forms.Label>((Element)this, "lblUser");
-			lblMobile = global::Xamarin.Forms.NameScopeExtensions.FindByName<global::Xamarin.Forms.Label>((Element)this, "lblMobile");
-			btnEdit = global::Xamarin.Forms.NameScopeExtensions.FindByName<global::Xamarin.Forms.Button>((Element)this, "btnEdit");
-			btnpwd = global::Xamarin.Forms.NameScopeExtensions.FindByName<global::Xamarin.Forms.Button>((Element)this, "btnpwd");
-			stksupport = global::Xamarin.Forms.NameScopeExtensions.FindByName<global::Xamarin.Forms.StackLayout>((Element)this, "stksupport");
-			lblCall = global::Xamarin.Forms.NameScopeExtensions.FindByName<global::Xamarin.Forms.Label>((Element)this, "lblCall");
+			this.LoadFromXaml(typeof(MasterMaster));
+			lblCompany = this.FindByName<Label>("lblCompany");
+			lblUser = this.FindByName<Label>("lblUser");
+			lblMobile = this.FindByName<Label>("lblMobile");
+			btnEdit = this.FindByName<Button>("btnEdit");
+			btnpwd = this.FindByName<Button>("btnpwd");
+			stksupport = this.FindByName<StackLayout>("stksupport");
+			lblCall = this.FindByName<Label>("lblCall");
 		}
 	}
 }
