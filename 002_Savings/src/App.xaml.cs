@@ -42,7 +42,7 @@ namespace Savings
         public static string PINCODEURL { get; set; }
         Methods G_Obj = new Methods();
 
-        public App(bool flag)
+        public App(bool fromNotification)
         {
             InitializeComponent();
 
@@ -61,7 +61,7 @@ namespace Savings
                 MainPage = new NavigationPage(new MaintenancePage());
             else
             {
-                if (flag == true)
+                if (fromNotification == true)
                     MainPage = new NavigationPage(new NotificationPage());
                 else
                     MainPage = new NavigationPage(new Login()); 

@@ -84,9 +84,8 @@ namespace Savings
                     }
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                var a = ex;
                 await this.DisplayAlert("Error", "Something Went Wrong." + Environment.NewLine + " Please Try Again Later", "OK");
             }
         }

@@ -412,8 +412,8 @@ namespace Savings
                 if (await CrossFingerprint.Current.GetAvailabilityAsync() == FingerprintAvailability.Available)
                 {
                     Context context = Android.App.Application.Context;
-                    string x = Android.Provider.Settings.Secure.GetString(context.ContentResolver, Android.Provider.Settings.Secure.AndroidId);
-                    string UUID = System.Convert.ToString(x);
+                    string androidId = Android.Provider.Settings.Secure.GetString(context.ContentResolver, Android.Provider.Settings.Secure.AndroidId);
+                    string UUID = System.Convert.ToString(androidId);
                     G_Obj.response = await G_Obj.client.GetAsync(G_Obj.URL + "UserMaster/GetMobileUUID?UUID=" + UUID);
                     if (G_Obj.response.IsSuccessStatusCode)
                     {
@@ -435,8 +435,8 @@ namespace Savings
                     {
                         App.UUID = "";
                     }
-                    x = Android.Provider.Settings.Secure.GetString(context.ContentResolver, Android.Provider.Settings.Secure.AndroidId);
-                    UUID = System.Convert.ToString(x);
+                    androidId = Android.Provider.Settings.Secure.GetString(context.ContentResolver, Android.Provider.Settings.Secure.AndroidId);
+                    UUID = System.Convert.ToString(androidId);
 
                     if (string.IsNullOrEmpty(App.Mobile))
                     {
@@ -698,8 +698,8 @@ namespace Savings
                 {
 
                    
-                    String x = Android.Provider.Settings.Secure.GetString(Android.App.Application.Context.ContentResolver, Android.Provider.Settings.Secure.AndroidId);
-                    String UUID = System.Convert.ToString(x);
+                    String androidId = Android.Provider.Settings.Secure.GetString(Android.App.Application.Context.ContentResolver, Android.Provider.Settings.Secure.AndroidId);
+                    String UUID = System.Convert.ToString(androidId);
                     String TOKEN = DependencyService.Get<IDeviceId>().GetDeviceId();
                     String URl = "UserMaster/UpdateUUID?UMOBILENO=" + App.Mobile;
                         String Send_Values = "";
@@ -838,8 +838,8 @@ namespace Savings
 
         private async void ToolbarItem_Clicked(object sender, EventArgs e)
         {
-            Savings.Forms.NotificationPage and = new Forms.NotificationPage();
-            await Navigation.PushAsync(and);
+            Savings.Forms.NotificationPage notificationPage = new Forms.NotificationPage();
+            await Navigation.PushAsync(notificationPage);
         }
 
         private async void BtnForget_Clicked(object sender, EventArgs e)

@@ -273,7 +273,7 @@ namespace Savings
                 VerticalOptions = LayoutOptions.CenterAndExpand,
                 Padding = new Thickness(5, 60, 5, 5),
                 IsVisible = false,
-                Margin = (Thickness)new OnIdiom<Thickness>
+                Margin = new OnIdiom<Thickness>
                 {
                     Phone = new Thickness(10, 70, 10, 70),
                     Tablet = new Thickness(100, 10, 100, 100),

@@ -82,7 +82,7 @@ namespace Savings.Forms
                     chknotify.IsVisible = true;
                 }
             }
-            catch (Exception ex1)
+            catch (Exception)
             {
                 Fun_Load(false);
                 await DisplayAlert("Alert", "Something went wrong" + Environment.NewLine + "Try Again Later", "Ok");

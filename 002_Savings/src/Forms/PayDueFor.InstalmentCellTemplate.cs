@@ -68,17 +68,17 @@ namespace Savings.Forms {
                 // The value labels are added in the same order as the headers: INSTALLMENT under
                 // Advance, INSDATE under Month and AMOUNT under Amount. Each row is matched by
                 // position only.
-                var lblAmt = CreateLabel(TextAlignment.End, TextAlignment.End);
-                lblAmt.SetBinding(Label.TextProperty, new Binding("INSTALLMENT"));
-                lblAmt.HorizontalOptions = LayoutOptions.StartAndExpand;
-                valueLabels.Children.Add(lblAmt);
-                var lblLastPayDate = CreateLabel(TextAlignment.End, TextAlignment.End);
+                var lblInstallment = CreateLabel(TextAlignment.End, TextAlignment.End);
+                lblInstallment.SetBinding(Label.TextProperty, new Binding("INSTALLMENT"));
+                lblInstallment.HorizontalOptions = LayoutOptions.StartAndExpand;
+                valueLabels.Children.Add(lblInstallment);
+                var lblInsDate = CreateLabel(TextAlignment.End, TextAlignment.End);
                 // Shows the date as a three-letter month and a two-digit year joined by a hyphen.
                 // This format only applies when INSDATE is a DateTime or another formattable
                 // value.
-                lblLastPayDate.SetBinding(Label.TextProperty, new Binding("INSDATE", stringFormat: "{0:MMM-yy}"));
-                lblLastPayDate.HorizontalOptions = LayoutOptions.StartAndExpand;
-                valueLabels.Children.Add(lblLastPayDate);
+                lblInsDate.SetBinding(Label.TextProperty, new Binding("INSDATE", stringFormat: "{0:MMM-yy}"));
+                lblInsDate.HorizontalOptions = LayoutOptions.StartAndExpand;
+                valueLabels.Children.Add(lblInsDate);
                 var lblAmount = CreateLabel(TextAlignment.End, TextAlignment.End);
                 lblAmount.SetBinding(Label.TextProperty, new Binding("AMOUNT"));
                 lblAmount.HorizontalOptions = LayoutOptions.StartAndExpand;

@@ -12,7 +12,7 @@ namespace Savings.Forms
 		private void InitializeComponent()
 		{
 			Title = "TRANVIEW";
-			Appearing += TabbedPage_Appearing;
+			Appearing += ContentPage_Appearing;
 
 			var root = new StackLayout();
 

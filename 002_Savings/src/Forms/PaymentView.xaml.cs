@@ -24,7 +24,7 @@ namespace Savings.Forms
         /// <summary>
         /// Runs on every appearance, so the list is fetched again each time the page is shown.
         /// </summary>
-        private async void TabbedPage_Appearing(object sender, EventArgs e)
+        private async void ContentPage_Appearing(object sender, EventArgs e)
         { 
             try
             {

@@ -37,7 +37,7 @@ namespace Savings.LoginMast
         }
         private async void GetRate()
         {
-            App.Rate emp = new App.Rate();
+            App.Rate rate = new App.Rate();
             try
             {
                 G_Obj.response = await G_Obj.client.GetAsync(G_Obj.URL + "GetRate/GetRate");
@@ -191,8 +191,8 @@ namespace Savings.LoginMast
 
             try
             {
-                Master.Master emp = new Master.Master();
-                await Navigation.PushModalAsync(new NavigationPage(emp));
+                Master.Master master = new Master.Master();
+                await Navigation.PushModalAsync(new NavigationPage(master));
             }
             catch (System.Exception err)
             {
@@ -266,8 +266,8 @@ namespace Savings.LoginMast
                 G_Obj.response = await G_Obj.client.GetAsync(G_Obj.URL + "UserMaster/Login?Uname=" + Uri.EscapeDataString(txtUserName.Text) + "&Pwd=" + Uri.EscapeDataString(txtPwd.Text));
                 if (G_Obj.response.IsSuccessStatusCode)
                 {
-                    var Var = G_Obj.response.Content.ReadAsStringAsync().Result;
-                    Result = Convert.ToString(Var);
+                    var response = G_Obj.response.Content.ReadAsStringAsync().Result;
+                    Result = Convert.ToString(response);
                 }
             }
             catch (System.Exception err)
@@ -285,9 +285,9 @@ namespace Savings.LoginMast
                     G_Obj.response = await G_Obj.client.GetAsync(G_Obj.URL + "UserMaster/Mobileno?Uname=" + Uri.EscapeDataString(txtUserName.Text) + "&Pwd=" + Uri.EscapeDataString(txtPwd.Text));
                     if (G_Obj.response.IsSuccessStatusCode)
                     {
-                        var var = G_Obj.response.Content.ReadAsStringAsync().Result;
-                        Result = Convert.ToString(var);
-                        App.Mobile = var.Replace('"', ' ').ToString().Trim();
+                        var response = G_Obj.response.Content.ReadAsStringAsync().Result;
+                        Result = Convert.ToString(response);
+                        App.Mobile = response.Replace('"', ' ').ToString().Trim();
                     }
                 }
                 catch (System.Exception err)
@@ -312,9 +312,9 @@ namespace Savings.LoginMast
                         G_Obj.response = await G_Obj.client.GetAsync(G_Obj.URL + "PaymentVerification/GetCheckData?UMOBILENO=" + App.Mobile.ToString());
                         if (G_Obj.response.IsSuccessStatusCode)
                         {
-                            var var = G_Obj.response.Content.ReadAsStringAsync().Result;
-                            Result = Convert.ToString(var);
-                            if (var.Replace('"', ' ').ToString().Trim() == "0")
+                            var response = G_Obj.response.Content.ReadAsStringAsync().Result;
+                            Result = Convert.ToString(response);
+                            if (response.Replace('"', ' ').ToString().Trim() == "0")
                             {
                                 await DisplayAlert(App.RootName, "Your previous payment not verified kindly wait for sometime", "OK");
                             }
@@ -329,8 +329,8 @@ namespace Savings.LoginMast
 
                     try
                     {
-                        Master.Master emp = new Master.Master();
-                        Xamarin.Forms.Application.Current.MainPage = new NavigationPage(emp);
+                        Master.Master master = new Master.Master();
+                        Xamarin.Forms.Application.Current.MainPage = new NavigationPage(master);
                     }
                     catch (System.Exception err)
                     {

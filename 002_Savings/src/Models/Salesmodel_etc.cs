@@ -42,8 +42,7 @@ namespace Savings.Models
                 using (var GetResponse = GetRequest.GetResponse())
                 using (var reader = new System.IO.StreamReader(GetResponse.GetResponseStream()))
                 {
-                    var responseText = reader.ReadToEnd();
-                    return responseText;
+                    return reader.ReadToEnd();
                 }
             }
             catch { return "\"0\""; }

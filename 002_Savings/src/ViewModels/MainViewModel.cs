@@ -37,8 +37,8 @@ namespace Savings.ViewModels
             var response = await Client.PostAsync(Models.Credentials.PostURL(), JsonPostdata);
             var responseJson = await response.Content.ReadAsStringAsync();
 
-            var geresrsp = JObject.Parse(responseJson);
-            var ordertoken = geresrsp.GetValue("cftoken");
+            var responseObject = JObject.Parse(responseJson);
+            var ordertoken = responseObject.GetValue("cftoken");
             return ordertoken.ToString();
         }
         public Dictionary<string, string> GetCheckoutParams(string ParamOrderAmount,string ParamOrderNote, string ParamCustomerName, string ParamCustomerPhone, string ParamCustomerEmail)
@@ -119,8 +119,8 @@ namespace Savings.ViewModels
             var response = await Client.PostAsync(Models.Credentials.UpiPostURL("INITIATE"), JsonPostdata);
             var responseJson = await response.Content.ReadAsStringAsync();
 
-            var geresrsp = JObject.Parse(responseJson);
-            var ordertoken = geresrsp.GetValue("order_token");
+            var responseObject = JObject.Parse(responseJson);
+            var ordertoken = responseObject.GetValue("order_token");
             return ordertoken.ToString();
         }
         public async Task<string> GetLink(string jsonstr)
@@ -130,13 +130,13 @@ namespace Savings.ViewModels
             var JsonPostdata = new StringContent(jsonstr, Encoding.UTF8, "application/json");
             var response = await Client.PostAsync(Models.Credentials.UpiPostURL("PAY"), JsonPostdata);
             var responseJson = await response.Content.ReadAsStringAsync();
-            var geresrsp = JObject.Parse(responseJson);
-            var ordertoken = geresrsp.GetValue("data");
-            var deeplink= JObject.Parse(ordertoken.ToString());
+            var responseObject = JObject.Parse(responseJson);
+            var data = responseObject.GetValue("data");
+            var deeplink= JObject.Parse(data.ToString());
             var upiurl = deeplink.GetValue("payload");
             var app_url= JObject.Parse(upiurl.ToString());
-            var defaul = app_url.GetValue("default");
-            return defaul.ToString();
+            var defaultLink = app_url.GetValue("default");
+            return defaultLink.ToString();
         }
 
         public class Token
